@@ -1,0 +1,53 @@
+// Stand-in for the ShareSDK Unity plugin (cn.sharesdk.unity3d) and its MiniJSON helper. Nothing is
+// posted anywhere: a share is answered through the callback object as the plugin does.
+using System.Collections;
+using LitJson;
+using UnityEngine;
+
+namespace cn.sharesdk.unity3d
+{
+    public enum PlatformType
+    {
+        SinaWeibo = 1,
+        TencentWeibo = 2,
+        WeChatMoments = 23,
+    }
+
+    public enum ResponseState
+    {
+        Begin = 0,
+        Success = 1,
+        Fail = 2,
+        Cancel = 3,
+    }
+
+    public static class ShareSDK
+    {
+        public static string CallbackObjectName;
+        public static string AppKey;
+        public static Hashtable Configs = new Hashtable();
+
+        public static void open(string appKey)
+        {
+            AppKey = appKey;
+        }
+
+        public static void setCallbackObjectName(string name)
+        {
+            CallbackObjectName = name;
+        }
+
+        public static void setPlatformConfig(PlatformType type, Hashtable config)
+        {
+            Configs[type] = config;
+        }
+    }
+}
+
+public static class MiniJSON
+{
+    public static string jsonEncode(object json)
+    {
+        return json == null ? "null" : JsonMapper.ToJson(json);
+    }
+}
