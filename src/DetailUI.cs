@@ -14,6 +14,7 @@ public abstract class DetailUI : MonoBehaviour
     // 返回按钮
     protected void OnReturn()
     {
+        UISystem.Instance.Backward(this.gameObject);
     }
 
     // 刷新数值

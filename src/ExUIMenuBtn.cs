@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using If.GameProto.Common;
-using PBConnect;
 
 /// <summary>
 /// One menu tab for a payment channel; clicks are forwarded to the parent as a menu index, and its

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using If.GameProto.Common;
-using PBConnect;
 
 /// <summary>
 /// Keeps the channel tabs and the goods grid of the shop, holding goods per payID and the current

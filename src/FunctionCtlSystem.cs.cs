@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using LitJson;
-using Res;
 
 public class FunctionCtlSystem
 {

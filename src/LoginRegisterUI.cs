@@ -263,9 +263,8 @@ public class LoginRegisterUI : MonoBehaviour
 			    if(GameClient.Instance.hasPlatform(GameClient.MasterPlatform.UC))
 				{
 					// UC SDK states: still initialising shows a wait message, any other state that
-					// is not ready retries initSDK, and ready opens the UC login. The comparison
-					// uses the enum member exactly as it is spelled.
-					if(GameClient.Instance.SppUCSDKInited != GameClient.UCSppInitStatus.lnited)
+					// is not ready retries initSDK, and ready opens the UC login.
+					if(GameClient.Instance.SppUCSDKInited != GameClient.UCSppInitStatus.Inited)
 					{
 						if(GameClient.Instance.SppUCSDKInited == GameClient.UCSppInitStatus.Uninited)
 						{

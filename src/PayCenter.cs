@@ -1,5 +1,4 @@
 using UnityEngine;
-using PBConnect;
 
 public class PayCenter : MonoBehaviour {
     public static void Open()

@@ -1,10 +1,7 @@
 using UnityEngine;
-using PBConnect;
-using If.GameProto.Common;
 using System.Collections.Generic;
 using System;
 using LitJson;
-using Ray = PBConnect.Ray;
 
 /// <summary>
 /// Shop screen that fills the channel tabs and packs, tracks cash, and starts payment on the chosen

@@ -1,5 +1,5 @@
 // Stand-in for the ShareSDK Unity plugin (cn.sharesdk.unity3d) and its MiniJSON helper. Nothing is
-// posted anywhere: a share is answered through the callback object as the plugin does.
+// posted anywhere: a share is logged and answered as the plugin answers a finished one.
 using System.Collections;
 using LitJson;
 using UnityEngine;
@@ -21,6 +21,8 @@ namespace cn.sharesdk.unity3d
         Cancel = 3,
     }
 
+    public delegate void ShareResultEvent(ResponseState state, PlatformType type, Hashtable shareInfo, Hashtable error, bool end);
+
     public static class ShareSDK
     {
         public static string CallbackObjectName;
@@ -40,6 +42,13 @@ namespace cn.sharesdk.unity3d
         public static void setPlatformConfig(PlatformType type, Hashtable config)
         {
             Configs[type] = config;
+        }
+
+        /// <summary>Posts nothing: the share is logged and answered as done, with the content shared.</summary>
+        public static void shareContent(PlatformType type, Hashtable content, ShareResultEvent handler)
+        {
+            Debug.Log("ShareSDK " + type + ": " + content["content"]);
+            handler(ResponseState.Success, type, content, null, true);
         }
     }
 }
