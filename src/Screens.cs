@@ -282,3 +282,16 @@ public class MasterInfo
 {
     public JsonData uinfo;
 }
+
+/// <summary>
+/// The update scene. There is no patch to download here: the patch version the server announced is
+/// taken as installed and the game goes on to the main scene.
+/// </summary>
+public class UpdateScene : MonoBehaviour
+{
+    void Start()
+    {
+        GameClient.Instance.UppdatePatchVersion();
+        GameClient.Instance.LoadScene("main");
+    }
+}

@@ -12,7 +12,7 @@ public class UserData
     private static UserData s_instance = new UserData();
     public static UserData Instance { get { return s_instance; } }
 
-    /// <summary>Seconds after which a key press asks for fresh user info.</summary>
+    /// <summary>Seconds after which a key press asks the logged-in player's info again.</summary>
     public const float m_fUserInfoLifeTime = 60.0f;
 
     public UserInfo Info = null;
@@ -23,12 +23,12 @@ public class UserData
     public bool InBattle = false;
     public int m_n32TagLevel_Card = 0;
 
-    private float m_fUserInfoTime = -m_fUserInfoLifeTime;
+    private float m_fUserInfoTime = 0;
     private bool m_bRequestingUserInfo = false;
 
     public bool UserInfoTimeout
     {
-        get { return !m_bRequestingUserInfo && Time.realtimeSinceStartup - m_fUserInfoTime > m_fUserInfoLifeTime; }
+        get { return Info != null && !m_bRequestingUserInfo && Time.realtimeSinceStartup - m_fUserInfoTime > m_fUserInfoLifeTime; }
     }
 
     public void Clear()
@@ -40,7 +40,6 @@ public class UserData
         Thieves = null;
         InBattle = false;
         m_n32TagLevel_Card = 0;
-        m_fUserInfoTime = -m_fUserInfoLifeTime;
     }
 
     public void RequestUserInfo()

@@ -236,11 +236,12 @@ public class UITweener : MonoBehaviour
     private float m_fFactor;
     private bool m_bForward = true;
 
+    /// <summary>The player waits for a tween that ends within a second.</summary>
     static UITweener()
     {
         Engine.Tweening = () => {
             foreach (UITweener t in (UITweener[])FindObjectsOfType(typeof(UITweener)))
-                if (t.enabled && t.style == Style.Once)
+                if (t.enabled && t.style == Style.Once && (1 - t.m_fFactor) * t.duration <= 1.0f)
                     return true;
             return false;
         };

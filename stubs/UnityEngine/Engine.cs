@@ -381,9 +381,11 @@ namespace UnityEngine
 
         public static bool SceneLoading { get { return s_strPendingScene != null; } }
 
-        /// <summary>Loads a scene now: what Application.LoadLevelAsync finishes on the next frame.</summary>
+        /// <summary>Loads a scene now: what Application.LoadLevelAsync finishes on the next frame. As in
+        /// Unity, the first scene gets no OnLevelWasLoaded.</summary>
         public static void LoadSceneNow(string name)
         {
+            bool first = Application.loadedLevelName == string.Empty;
             s_strPendingScene = null;
             foreach (GameObject go in SceneObjects())
                 if (go.transform.parent == null && !go.m_bDontDestroy)
@@ -391,6 +393,8 @@ namespace UnityEngine
             int index = SceneBuilder != null ? SceneBuilder(name) : 0;
             Application.loadedLevelName = name;
             Application.loadedLevel = index;
+            if (first)
+                return;
             foreach (GameObject go in SceneObjects())
                 if (go.activeInHierarchy)
                     Send(go, "OnLevelWasLoaded", index);
@@ -403,6 +407,8 @@ namespace UnityEngine
         }
 
         /// <summary>True while a request, a scene load or a timed call is due within the next second.</summary>
+        public static bool Requesting { get { return s_n32Requests > 0; } }
+
         public static bool Busy
         {
             get

@@ -35,6 +35,7 @@ namespace UnityEngine
         {
             this.url = url;
             HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+            request.Headers.TryAddWithoutValidation("Accept-Encoding", "gzip");
             if (postData != null)
                 request.Content = new ByteArrayContent(postData);
             if (headers != null)

@@ -1,0 +1,29 @@
+using Xunit;
+
+/// <summary>J22 requests and errors.</summary>
+public class RequestTests
+{
+    [Fact]
+    public void GameServerRepliesKeepTheSessionShowFailuresAndAchievements()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.Server.Users["other"] = new StandInServer.User { Key = "other", Uid = "1", NickName = "张三" };
+            game.ToLogin();
+            game.Run("click UDID", "click NextTime", "click UDID");
+            string screen = game.Show();
+            Assert.Contains("== SetNickUI", screen);
+            Assert.Contains("恭喜您，获得成就:初入江湖", screen);
+
+            game.Run("type Name 张三", "click Start");
+            screen = game.Show();
+            Assert.Contains("昵称已被使用", screen);
+            Assert.Contains("Name [input]: \n", screen);
+
+            game.Run("click Alpha_MsgBox", "type Name 王五", "click Start");
+            screen = game.Show();
+            Assert.Contains("== MainInterface", screen);
+            Assert.Contains("Name: 王五", screen);
+        }
+    }
+}

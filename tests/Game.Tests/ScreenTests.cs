@@ -1,0 +1,65 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>J21 screens and boxes.</summary>
+public class ScreenTests
+{
+    private static int Count(string text, string part)
+    {
+        return Regex.Matches(text, Regex.Escape(part)).Count;
+    }
+
+    [Fact]
+    public void LayersStackGoBackAndTheBackKeyAsksToQuitAtTheRoot()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.ToLogin();
+            game.Run("click Account");
+            string screen = game.Show();
+            Assert.Contains("== AccountLogin", screen);
+            Assert.DoesNotContain("== LoginRegisterUI", screen);
+            Assert.Contains("Name: Stand-in 1", screen);
+
+            game.Run("key escape");
+            screen = game.Show();
+            Assert.Contains("== LoginRegisterUI", screen);
+            Assert.DoesNotContain("== AccountLogin", screen);
+
+            game.Run("key escape");
+            Assert.Contains("确定要退出游戏吗？", game.Show());
+            game.Run("click Cancel");
+            Assert.DoesNotContain("确定要退出游戏吗？", game.Show());
+            Assert.False(game.Quit);
+
+            game.Run("key escape", "click Agree");
+            Assert.True(game.Quit);
+        }
+    }
+
+    [Fact]
+    public void BoxesWaitTheirTurnAndTheBackKeyClosesTheFrontOne()
+    {
+        using (GameRun game = new GameRun(withServer: false))
+        {
+            game.ToLogin("GameClient.m_eLoginEngry=Passport");
+            game.Run("click UDID");
+            Assert.Contains("本游戏正在测试", game.Show());
+            game.Run("click NextTime", "click UDID");
+
+            string screen = game.Show();
+            Assert.Equal(1, Count(screen, "== Alpha_MsgBox"));
+            Assert.Contains("网络连接失败", screen);
+            Assert.DoesNotContain("LoadingUI", screen);
+            Assert.Contains("cannot click", game.Run("click UDID"));
+
+            game.Run("key escape");
+            screen = game.Show();
+            Assert.Equal(1, Count(screen, "== Alpha_MsgBox"));
+            game.Run("click Alpha_MsgBox");
+            screen = game.Show();
+            Assert.Equal(0, Count(screen, "== Alpha_MsgBox"));
+            Assert.Contains("* UDID", screen);
+        }
+    }
+}
