@@ -13,6 +13,7 @@ public partial class StandInServer
         public string Password;
         public string Udid;
         public string Server = "1";
+        public bool Banned;
     }
 
     /// <summary>Passport accounts by uid, SPP accounts by PUID, master accounts by uin.</summary>
@@ -70,6 +71,8 @@ public partial class StandInServer
         {
             case "loginByUdid":
                 Account device = Find(PassportAccounts, a => a.Udid == udid && a.UserName.StartsWith("guest_"));
+                if (device != null && device.Banned)
+                    return PassportReply("90105", null);
                 return PassportLogin(device ?? Create(PassportAccounts, "guest_" + udid.Substring(0, Math.Min(8, udid.Length)), null, udid));
             case "loginByToken":
                 string name = P("platform") + "_" + Sign(P("token")).Substring(0, 10);
@@ -126,6 +129,8 @@ public partial class StandInServer
                 return J("retcode", "0", "data", J("defaultsid", 1, "serverlist", list));
             case "slogin":
                 Account device = Find(SppAccounts, a => a.Udid == call["imei"] && a.UserName == null);
+                if (device != null && device.Banned)
+                    return SppError("5", "该账号已被封停");
                 return SppLoginData(device ?? Create(SppAccounts, null, null, call["imei"]));
             case "login":
                 if (byName == null || byName.Password != call["upassword"])
