@@ -437,33 +437,28 @@ public class UserCardGroups
     /// <summary>The group's attack: each card's attack at its level.</summary>
     public int GetAttack(string groupID)
     {
-        int attack = 0;
-        foreach (string id in GetUserCardIDs(groupID))
-        {
-            UserCardInfo card = GetUserCardInfo(id);
-            CardInfo info = card == null ? null : Singleton<CardDataBase>.Instance.GetCardForID(card.CardId);
-            if (info != null)
-            {
-                attack += info.AttackArray[Math.Min(card.Level, info.AttackArray.Length - 1)];
-            }
-        }
-        return attack;
+        return Sum(groupID, (card, info) => info.AttackArray[Math.Min(card.Level, info.AttackArray.Length - 1)]);
     }
 
     /// <summary>The group's energy: its cards' costs.</summary>
     public int GetEnergy(string groupID)
     {
-        int energy = 0;
+        return Sum(groupID, (card, info) => info.Cost);
+    }
+
+    private int Sum(string groupID, Func<UserCardInfo, CardInfo, int> value)
+    {
+        int sum = 0;
         foreach (string id in GetUserCardIDs(groupID))
         {
             UserCardInfo card = GetUserCardInfo(id);
             CardInfo info = card == null ? null : Singleton<CardDataBase>.Instance.GetCardForID(card.CardId);
             if (info != null)
             {
-                energy += info.Cost;
+                sum += value(card, info);
             }
         }
-        return energy;
+        return sum;
     }
 }
 

@@ -147,6 +147,10 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
+            catch (ArgumentException)
+            {
+                Debug.LogError(c.GetType().Name + "." + name + " cannot take a " + value.GetType().Name);
+            }
             return true;
         }
 
