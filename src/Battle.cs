@@ -33,6 +33,9 @@ public class Fighter : MonoBehaviour
     public UILabel m_labelHP;
     public UILabel m_labelWaiting;
     public UILabel m_labelBattle;
+    /// <summary>The hand: one card object a waiting card, clickable while a manual round is open.</summary>
+    public UIGrid m_pobjHand;
+    public GameObject m_pobjCardPrefab;
 
     private int m_n32HP;
     private bool m_bManualOp = false;
@@ -97,6 +100,11 @@ public class Fighter : MonoBehaviour
         Refresh();
     }
 
+    void OnClickCard(GameObject card)
+    {
+        ToggleCard(card.name);
+    }
+
     /// <summary>While a manual round is open, a ready card is picked or put back.</summary>
     public void ToggleCard(string uuid)
     {
@@ -112,29 +120,44 @@ public class Fighter : MonoBehaviour
 
     public void Refresh()
     {
-        m_labelHP.text = m_n32HP.ToString();
-        m_labelWaiting.text = Describe(CardState.Waiting);
-        m_labelBattle.text = Describe(CardState.Battle);
-    }
-
-    private string Describe(CardState state)
-    {
-        List<string> lines = new List<string>();
+        m_labelHP.text = "HP " + m_n32HP;
+        List<string> field = new List<string>();
+        int waiting = 0;
+        for (int i = 0; i < m_pobjHand.transform.childCount; i++)
+        {
+            Destroy(m_pobjHand.transform.GetChild(i).gameObject);
+        }
+        m_pobjHand.transform.DetachChildren();
         foreach (Card card in m_listCards)
         {
-            if (card.State != state)
+            if (card.State == CardState.Battle)
+            {
+                field.Add(Describe(card));
+            }
+            if (card.State != CardState.Waiting)
             {
                 continue;
             }
-            CardInfo info = Singleton<CardDataBase>.Instance.GetCardForID(card.CardId);
-            string line = card.UUID + " " + (info != null ? info.CardName : card.CardId) + " " + card.Attack + "/" + card.HP;
-            if (state == CardState.Waiting)
-            {
-                line += " wait " + card.Wait + (m_bManualOp && card.Wait <= 0 ? (card.Selected ? " [x]" : " [ ]") : string.Empty);
-            }
-            lines.Add(line);
+            waiting++;
+            bool ready = m_bManualOp && card.Wait <= 0;
+            GameObject view = Instantiate(m_pobjCardPrefab) as GameObject;
+            view.transform.parent = m_pobjHand.transform;
+            view.transform.localPosition = Vector3.zero;
+            view.transform.localScale = Vector3.one;
+            view.name = card.UUID;
+            view.GetComponentInChildren<UILabel>().text = Describe(card) + " wait " + card.Wait + (ready ? (card.Selected ? " [x]" : " [ ]") : string.Empty);
+            view.GetComponent<Collider>().enabled = ready;
+            view.GetComponent<UIButtonMessage>().target = gameObject;
         }
-        return string.Join("\n", lines.ToArray());
+        m_pobjHand.Reposition();
+        m_labelWaiting.text = "hand " + waiting;
+        m_labelBattle.text = string.Join(" | ", field.ToArray());
+    }
+
+    private static string Describe(Card card)
+    {
+        CardInfo info = Singleton<CardDataBase>.Instance.GetCardForID(card.CardId);
+        return card.UUID + " " + (info != null ? info.CardName : card.CardId) + " " + card.Attack + "/" + card.HP;
     }
 }
 

@@ -23,6 +23,12 @@ public class MainInterface : MonoBehaviour
         UserData.Instance.RequestUserInfo();
     }
 
+    /// <summary>Back from another screen, the header and deck are brought up to date.</summary>
+    void OnRefresh(UISystem.LoadOperation op)
+    {
+        UserData.Instance.RequestUserInfo();
+    }
+
     void OnGetUserInfo(Response ret)
     {
         UISystem.Instance.OnLoadOK(gameObject);
@@ -99,14 +105,6 @@ public class StageUI : DetailUI
         Singleton<GuideSystem>.Instance.OnEvent(GuideCondition.EnterStageUI);
     }
 
-    public override void OnRefresh(UISystem.LoadOperation op)
-    {
-        if (!string.IsNullOrEmpty(m_strStageID))
-        {
-            Refresh();
-        }
-    }
-
     private int Star
     {
         get
@@ -131,8 +129,10 @@ public class StageUI : DetailUI
         }
     }
 
+    /// <summary>The window closes and the battle opens over the map, which settles its result.</summary>
     void OnClickBattle()
     {
+        UISystem.Instance.Backward(gameObject);
         m_pobjMapUI.StartBattle(m_strStageID);
     }
 

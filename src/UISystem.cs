@@ -193,6 +193,8 @@ public class UISystem
 
         m_pqueMessageBox.Clear();
 
+        m_queNotices.Clear();
+
         m_pobjLoadingUI = null;
 
         m_pobjQuitMessageBox = null;
