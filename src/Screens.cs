@@ -212,6 +212,7 @@ public class MazeShow : MonoBehaviour
             bool done = items[i]["Done"].ToString() == "1";
             item.GetComponentInChildren<UILabel>().text = items[i]["Type"].ToString() + (done ? " (done)" : string.Empty);
             item.GetComponent<Collider>().enabled = !done;
+            item.GetComponent<UIButtonMessage>().target = gameObject;
         }
         m_pobjGrid.Reposition();
     }

@@ -218,6 +218,8 @@ public class UIStoreElement : MonoBehaviour
     public void SetGoods(UIStore.Goods goods)
     {
         m_strGoodsID = goods.GoodsId;
+        // The grid orders its rows by name.
+        gameObject.name = "Goods" + goods.GoodsId;
         m_labelName.text = goods.Name;
         m_labelContent.text = goods.Content + goods.ExtraContent;
         OnUpdateGoods(goods);

@@ -217,15 +217,16 @@ public partial class StandInServer
         int item;
         if (maze.Clear || call["Layer"] != maze.Layer.ToString() || !int.TryParse(call["ItemIndex"], out item) || item < 0 || item >= maze.Done.Length || maze.Done[item])
             return Failure("这里已经探索过了");
-        JsonData map = null;
+        JsonData guard = null;
         for (int i = 0; i < Maps.Count; i++)
-            if (Maps[i]["ID"].ToString() == call["MapStageId"])
-                map = Maps[i];
-        if (map == null)
+            for (int j = 0; Maps[i]["ID"].ToString() == call["MapStageId"] && j < Maps[i]["Stages"].Count; j++)
+                if ((bool)Maps[i]["Stages"][j]["Maze"])
+                    guard = Maps[i]["Stages"][j]["Levels"][0]["Enemy"];
+        if (guard == null)
             return Failure("没有这个迷宫");
         Battle battle = new Battle { Kind = "maze", MapId = call["MapStageId"], Level = maze.Layer, Item = item };
         battle.A = PlayerSide(user);
-        battle.D = EnemySide("迷宫守卫", map["Stages"][0]["Levels"][0]["Enemy"], 200 * maze.Layer + (item == maze.Done.Length - 1 ? 300 : 0));
+        battle.D = EnemySide("迷宫守卫", guard, 200 * (maze.Layer - 1) + (item == maze.Done.Length - 1 ? 300 : 0));
         return Play(user, battle, call["manual"] != "1", null);
     }
 

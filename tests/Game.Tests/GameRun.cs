@@ -32,6 +32,7 @@ public sealed class GameRun : IDisposable
     public readonly StandInServer Server;
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "gamerun-" + Guid.NewGuid().ToString("N"));
     private readonly string m_strConfig;
+    private string m_strDevice = "device";
     private PlayerContext m_context;
     private object m_session;
     private MethodInfo m_run;
@@ -69,7 +70,7 @@ public sealed class GameRun : IDisposable
         m_context = new PlayerContext();
         Type type = m_context.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "Player.dll")).GetType("PlayerSession");
         string[] args = new string[4 + 2 * sets.Length];
-        args[0] = "--config"; args[1] = m_strConfig; args[2] = "--data"; args[3] = Path.Combine(Folder, "device");
+        args[0] = "--config"; args[1] = m_strConfig; args[2] = "--data"; args[3] = Device;
         for (int i = 0; i < sets.Length; i++)
         {
             args[4 + 2 * i] = "--set";
@@ -90,7 +91,13 @@ public sealed class GameRun : IDisposable
 
     public bool Quit { get { return (bool)m_session.GetType().GetProperty("Quit").GetValue(m_session); } }
 
-    public string Device { get { return Path.Combine(Folder, "device"); } }
+    public string Device { get { return Path.Combine(Folder, m_strDevice); } }
+
+    /// <summary>The next Start runs on another device.</summary>
+    public void UseDevice(string name)
+    {
+        m_strDevice = name;
+    }
 
     public string Show()
     {
@@ -102,6 +109,26 @@ public sealed class GameRun : IDisposable
     {
         Start(sets);
         return Run("wait 2", "click Background");
+    }
+
+    /// <summary>A new player from the login screen to the nickname screen; its server-side user.</summary>
+    public StandInServer.User ToNickname(params string[] sets)
+    {
+        ToLogin(sets);
+        Run("click UDID", "click NextTime", "click UDID");
+        StandInServer.User newest = null;
+        foreach (StandInServer.User user in Server.Users.Values)
+            if (newest == null || string.CompareOrdinal(user.Uid, newest.Uid) > 0)
+                newest = user;
+        return newest;
+    }
+
+    /// <summary>A new player all the way to the main menu.</summary>
+    public StandInServer.User ToMain(params string[] sets)
+    {
+        StandInServer.User user = ToNickname(sets);
+        Run("click Start");
+        return user;
     }
 
     public void Dispose()

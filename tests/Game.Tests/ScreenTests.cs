@@ -62,4 +62,24 @@ public class ScreenTests
             Assert.Contains("* UDID", screen);
         }
     }
+
+    [Fact]
+    public void NoticesShowOneAtATime()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = game.ToMain();
+            user.Stages["1"] = new StandInServer.StageState { Star = 3 };
+            foreach (StandInServer.UserCard card in user.Cards)
+                card.Level = 10;
+            game.Run("click Map", "click 01ChapterButton", "click Level0", "click Manual", "wait 60", "click OK", "wait 1.5");
+            string screen = game.Show();
+            Assert.Equal(1, Count(screen, "== NoticeUI"));
+            Assert.Contains("新关卡已开启：河边", screen);
+            game.Run("wait 2");
+            screen = game.Show();
+            Assert.Equal(1, Count(screen, "== NoticeUI"));
+            Assert.Contains("新关卡已开启：秘密小径", screen);
+        }
+    }
 }

@@ -1,0 +1,84 @@
+using Xunit;
+
+/// <summary>J13 world map, J14 stage and battle, J15 stage records, J16 counters.</summary>
+public class MapTests
+{
+    [Fact]
+    public void AStageBattleGivesAStarUnlocksTheNextStageAndCostsEnergy()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = game.ToMain();
+            game.Run("click Map");
+            string screen = game.Show();
+            Assert.Contains("* ButtonMap003", screen);
+            Assert.Contains("Stars: 0/13", screen);
+            Assert.Contains("Name: 村口", screen);
+            Assert.DoesNotContain("Name: 树林", screen);
+
+            game.Run("click 00ChapterButton");
+            Assert.Contains("村口出现了山贼", game.Show());
+            game.Run("click White_Dialog", "click Level0");
+            screen = game.Show();
+            Assert.Contains("== BattleGround", screen);
+            Assert.Contains("BGM: bgm_combat", screen);
+
+            game.Run("click Accelerate");
+            Assert.Contains("到达10级时开启2倍速战斗", game.Show());
+            game.Run("click Alpha_MsgBox", "click Manual", "wait 60");
+            screen = game.Show();
+            Assert.Contains("Result: 战斗胜利", screen);
+            Assert.Contains("Coins: 150", screen);
+            Assert.Contains("Condition: 首次胜利", screen);
+
+            game.Run("click OK", "wait 1.5");
+            screen = game.Show();
+            Assert.Contains("Stars: 1/13", screen);
+            Assert.Contains("新关卡已开启：树林", screen);
+            Assert.Contains("Name: 树林", screen);
+            Assert.Contains("BGM: bgm_main", screen);
+            Assert.Equal(48, user.Energy);
+            Assert.Equal(1, user.Stages["1"].Star);
+        }
+    }
+
+    [Fact]
+    public void OtherPlayersRecordsAreListedAndPlayed()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User first = game.ToMain();
+            game.Run("click Map", "click 00ChapterButton", "click White_Dialog", "click Level0", "click Manual", "wait 60", "click OK");
+
+            game.UseDevice("second");
+            game.ToMain();
+            game.Run("click Map", "click 00ChapterButton", "click White_Dialog", "click Records");
+            string screen = game.Show();
+            Assert.Contains("Name: " + first.NickName, screen);
+            Assert.Contains("Level: LV.1", screen);
+
+            game.Run("click ButtonStageRecord(Clone)", "wait 60");
+            screen = game.Show();
+            Assert.Contains("Result: 战斗胜利", screen);
+            Assert.Contains("Name: " + first.NickName, screen);
+        }
+    }
+
+    [Fact]
+    public void ACounterGoesStraightToBattleForNoEnergyAndAutoClearWantsTheMonthlyCard()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = game.ToMain();
+            user.Stages["1"] = new StandInServer.StageState { Star = 1, Counter = true };
+            game.Run("click Map", "click ClearCounter");
+            Assert.Contains("月卡用户才能使用自动清除", game.Show());
+
+            game.Run("click Alpha_MsgBox", "click 00ChapterButton");
+            Assert.Contains("== BattleGround", game.Show());
+            game.Run("click Manual", "wait 60", "click OK");
+            Assert.Equal(50, user.Energy);
+            Assert.False(user.Stages["1"].Counter);
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using Xunit;
+
+/// <summary>J17 maze, J20 tutorials (the maze guide).</summary>
+public class MazeTests
+{
+    /// <summary>Map 1 cleared and the first stage of map 2 won: the maze stage is open.</summary>
+    private static StandInServer.User ToMapTwo(GameRun game, bool guideDone)
+    {
+        StandInServer.User user = game.ToNickname();
+        foreach (string stage in new string[] { "1", "2", "3", "4", "6" })
+            user.Stages[stage] = new StandInServer.StageState { Star = 3 };
+        if (guideDone)
+        {
+            user.Fresh["7"] = 7;
+            user.Fresh["8"] = 3;
+        }
+        game.Run("click Start", "click Map", "click ButtonMap002");
+        return user;
+    }
+
+    [Fact]
+    public void AMazeFloorIsFoughtResetFreeThenForCashAndAutoClearWantsTheMonthlyCard()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = ToMapTwo(game, true);
+            game.Run("click 00ChapterButton");
+            string screen = game.Show();
+            Assert.Contains("== MazeUI", screen);
+            Assert.Contains("Floor: 第1层", screen);
+
+            game.Run("click Start");
+            Assert.Contains("Floor: 第1层", game.Show());
+            game.Run("click Item0", "click Manual", "wait 60");
+            Assert.Contains("Result: 战斗胜利", game.Show());
+            game.Run("click OK");
+            Assert.Contains("monster (done)", game.Show());
+            Assert.True(user.Mazes["2"].Done[0]);
+
+            game.Run("click Return", "click Reset");
+            Assert.Contains("迷宫已重置", game.Show());
+            game.Run("click OK", "click Reset");
+            Assert.Contains("重置迷宫需要20勾玉", game.Show());
+            game.Run("click Agree");
+            Assert.Equal(80, user.Cash);
+            Assert.False(user.Mazes["2"].Done[0]);
+
+            game.Run("click OK", "click Auto");
+            Assert.Contains("月卡用户才能使用自动清除", game.Show());
+        }
+    }
+
+    [Fact]
+    public void TheMazeGuideLeadsFromTheMapIntoTheMaze()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = ToMapTwo(game, false);
+            game.Run("click 00ChapterButton");
+            string screen = game.Show();
+            Assert.Contains("迷宫指引 4", screen);
+            Assert.DoesNotContain("== MazeUI", screen);
+
+            game.Run("click White_Dialog");
+            Assert.Contains("迷宫指引 5", game.Show());
+            game.Run("click White_Dialog");
+            Assert.Contains("迷宫指引 6", game.Show());
+            game.Run("click 00ChapterButton");
+            screen = game.Show();
+            Assert.Contains("== MazeUI", screen);
+            Assert.Contains("迷宫指引 7", screen);
+
+            game.Run("click Start");
+            Assert.Contains("迷宫指引 8", game.Show());
+            game.Run("click White_Dialog");
+            Assert.Contains("迷宫指引 9", game.Show());
+            game.Run("click White_Dialog");
+            Assert.DoesNotContain("迷宫指引", game.Show());
+            Assert.Equal(7, user.Fresh["7"]);
+        }
+    }
+}
