@@ -410,7 +410,7 @@ namespace UnityEngine
             s_bAnyKey = true;
         }
 
-        /// <summary>True while a request, a scene load or a timed call is due within the next second.</summary>
+        /// <summary>True while a request, a scene load, a Start or a timed call is due within the next second.</summary>
         public static bool Requesting { get { return s_n32Requests > 0; } }
 
         public static bool Busy
@@ -425,6 +425,11 @@ namespace UnityEngine
                 foreach (var i in s_listInvokes)
                     if (i.Value.Value <= Time.time + 1.0f)
                         return true;
+                foreach (GameObject go in SceneObjects())
+                    if (go.activeInHierarchy)
+                        foreach (Component c in go.m_listComponents)
+                            if (c is MonoBehaviour && c.m_bAwoken && !((MonoBehaviour)c).m_bStarted && ((MonoBehaviour)c).enabled)
+                                return true;
                 return Tweening != null && Tweening();
             }
         }
