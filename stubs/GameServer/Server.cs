@@ -106,7 +106,7 @@ public partial class StandInServer
             foreach (string part in cookie.Split(';'))
                 if (part.Trim().StartsWith("SESSION="))
                     call.Cookie = part.Trim().Substring("SESSION=".Length);
-        string reply;
+        string reply = null;
         string type = "application/json";
         lock (m_lock)
         {
@@ -116,6 +116,8 @@ public partial class StandInServer
                 reply = Passport(JsonMapper.ToObject(call.Body)).ToJson();
             else if (call.Path.StartsWith("/master/mpassport.php"))
                 reply = Master(call).ToJson();
+            if (call.Path.StartsWith("/pp/") || call.Path.StartsWith("/master/"))
+                call.SetCookie = "pp-" + Guid.NewGuid().ToString("N");
             else if (call.Path.StartsWith("/gs/"))
                 reply = Game(call).ToJson();
             else if (call.Path.StartsWith("/pay/"))
@@ -139,8 +141,9 @@ public partial class StandInServer
             bytes = ms.ToArray();
             context.Response.AddHeader("Content-Encoding", "gzip");
         }
+        // The passport services keep a session of their own, as the game server does.
         if (call.SetCookie != null)
-            context.Response.AddHeader("Set-Cookie", "SESSION=" + call.SetCookie + "; path=/gs/");
+            context.Response.AddHeader("Set-Cookie", "SESSION=" + call.SetCookie + "; path=" + call.Path.Substring(0, call.Path.IndexOf('/', 1) + 1));
         context.Response.ContentType = type;
         context.Response.ContentLength64 = bytes.Length;
         context.Response.OutputStream.Write(bytes, 0, bytes.Length);

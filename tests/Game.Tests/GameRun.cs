@@ -89,6 +89,8 @@ public sealed class GameRun : IDisposable
         return output;
     }
 
+    public string ConfigText { get { return File.ReadAllText(m_strConfig); } }
+
     public bool Quit { get { return (bool)m_session.GetType().GetProperty("Quit").GetValue(m_session); } }
 
     public string Device { get { return Path.Combine(Folder, m_strDevice); } }

@@ -1,0 +1,32 @@
+using Xunit;
+
+/// <summary>J8 platform ("master") login.</summary>
+public class PlatformTests
+{
+    private const string Master = "GameClient.m_eLoginEngry=Master";
+
+    /// <summary>The UC SDK has answered with a token: what the native side sends.</summary>
+    private static void SdkLogin(GameRun game, string token)
+    {
+        game.ToLogin(Master);
+        game.Run("send GameClient readFileCallback " + game.ConfigText.Replace("\n", " "), "send LoginRegisterUI masterLoginCallback " + token);
+    }
+
+    [Fact]
+    public void ANewPlatformAccountPicksItsServerNamesItselfAndComesBackStraightIn()
+    {
+        using (GameRun game = new GameRun())
+        {
+            SdkLogin(game, "uc-token-1");
+            Assert.Contains("== SetNickUI", game.Show());
+            game.Run("click Start");
+            string screen = game.Show();
+            Assert.Contains("== MainInterface", screen);
+            Assert.Single(game.Server.MasterAccounts);
+
+            SdkLogin(game, "uc-token-1");
+            Assert.Contains("== MainInterface", game.Show());
+            Assert.Single(game.Server.Users);
+        }
+    }
+}
