@@ -39,7 +39,7 @@ public sealed class GameRun : IDisposable
 
     /// <summary>A server (unless withServer is false: nothing listens on its port) and the config
     /// that points the game at it.</summary>
-    public GameRun(bool withServer = true)
+    public GameRun(bool withServer = true, string language = "chs")
     {
         Directory.CreateDirectory(Folder);
         int port = FreePort();
@@ -50,7 +50,7 @@ public sealed class GameRun : IDisposable
         }
         string url = "http://127.0.0.1:" + port + "/";
         m_strConfig = Path.Combine(Folder, "config.json");
-        File.WriteAllText(m_strConfig, "{\"Passport\": \"" + url + "pp/\", \"Master\": \"" + url + "master/\", \"PlayGroundUrl\": \"" + url + "playground/\", \"PayCenter\": \"" + url + "pay/?uid={0}&nick={1}&lang={2}&host={3}\"}");
+        File.WriteAllText(m_strConfig, "{\"Passport\": \"" + url + "pp/\", \"Master\": \"" + url + "master/\", \"PlayGroundUrl\": \"" + url + "playground/\", \"PayCenter\": \"" + url + "pay/?uid={0}&nick={1}&lang={2}&host={3}\", \"Language\": \"" + language + "\"}");
     }
 
     private static int FreePort()
@@ -79,6 +79,14 @@ public sealed class GameRun : IDisposable
         m_session = Activator.CreateInstance(type, new object[] { args });
         m_run = type.GetMethod("Run");
         return (string)type.GetProperty("StartLog").GetValue(m_session);
+    }
+
+    /// <summary>Sets a static field of a stand-in inside the running player (what only a test may set).</summary>
+    public void SetStatic(string assembly, string type, string field, object value)
+    {
+        foreach (Assembly loaded in m_context.Assemblies)
+            if (loaded.GetName().Name == assembly)
+                loaded.GetType(type).GetField(field).SetValue(null, value);
     }
 
     public string Run(params string[] commands)

@@ -30,3 +30,28 @@ public class PlatformTests
         }
     }
 }
+
+/// <summary>J9 Facebook login.</summary>
+public class SocialLoginTests
+{
+    [Fact]
+    public void FacebookSignInLogsThePassportAccountInAndARefusalSaysSo()
+    {
+        using (GameRun game = new GameRun(language: "en"))
+        {
+            game.ToLogin("GameClient.m_eLoginEngry=Passport");
+            string screen = game.Show();
+            Assert.Contains("* Facebook", screen);
+            Assert.DoesNotContain("VK", screen);
+
+            game.SetStatic("Sdk", "SocialSignIn", "Refuse", true);
+            game.Run("click Facebook");
+            Assert.Contains("Sign-in failed", game.Show());
+
+            game.SetStatic("Sdk", "SocialSignIn", "Refuse", false);
+            game.Run("click Alpha_MsgBox", "click Facebook");
+            Assert.Contains("== SetNickUI", game.Show());
+            Assert.Single(game.Server.PassportAccounts);
+        }
+    }
+}
