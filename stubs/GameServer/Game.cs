@@ -43,6 +43,8 @@ public partial class StandInServer
         public int Ticket = 1;
         public int Energy = 50;
         public int LostPoint;
+        public int NewEmail;
+        public int FriendApplies;
         public bool CardUser;
         public DateTime CardExpire = DateTime.MinValue;
         public bool FirstRecharge;
@@ -61,6 +63,8 @@ public partial class StandInServer
     }
 
     public readonly Dictionary<string, User> Users = new Dictionary<string, User>();
+    /// <summary>Whether the world boss event is live.</summary>
+    public bool BossEvent;
     private readonly Dictionary<string, string> m_dictSessions = new Dictionary<string, string>();
     private readonly List<JsonData> m_listRecords = new List<JsonData>();
     private readonly Random m_random = new Random();

@@ -18,7 +18,7 @@ public partial class StandInServer
             "Level", user.Level, "Exp", user.Exp, "PrevExp", PrevExp(user.Level), "NextExp", NextExp(user.Level),
             "Coins", user.Coins, "Cash", user.Cash, "Ticket", user.Ticket, "Energy", user.Energy,
             "HP", 1000 + 100 * user.Level, "LeaderShip", 30 + 2 * user.Level, "DefaultGroup", "1",
-            "SalaryCount", user.Salary.Count, "FriendApplyNum", 0, "NewEmail", 0, "Boss", 0,
+            "SalaryCount", user.Salary.Count, "FriendApplyNum", user.FriendApplies, "NewEmail", user.NewEmail, "Boss", BossEvent ? 1 : 0,
             "DevoteActStatus", J("maze", false), "InviteCode", user.InviteCode,
             "isCardUser", user.CardUser && user.CardExpire > DateTime.Now ? 1 : 0,
             "CardExpire", user.CardExpire == DateTime.MinValue ? string.Empty : user.CardExpire.ToString("s"),

@@ -49,3 +49,32 @@ public class MainMenuTests
         }
     }
 }
+
+/// <summary>J10 markers and the activity panel.</summary>
+public class HeaderTests
+{
+    [Fact]
+    public void MarkersFollowTheCountsAndTheActivityPanelListsLiveEvents()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = game.ToMain();
+            user.NewEmail = 2;
+            game.Server.BossEvent = true;
+            game.Run("click Store", "click Return");
+            string screen = game.Show();
+            Assert.Contains("LabelSigh(Clone)", screen);
+            Assert.Contains("* Events", screen);
+            Assert.DoesNotContain("boss_button", screen);
+
+            game.Run("click Events");
+            Assert.Contains("* boss_button", game.Show());
+            game.Run("click Events");
+            Assert.DoesNotContain("boss_button", game.Show());
+
+            user.NewEmail = 0;
+            game.Run("click Store", "click Return");
+            Assert.DoesNotContain("LabelSigh(Clone)", game.Show());
+        }
+    }
+}

@@ -81,4 +81,23 @@ public class MapTests
             Assert.False(user.Stages["1"].Counter);
         }
     }
+
+    [Fact]
+    public void BattleSpeedGoesTo4xOnlyAfterTheFirstRecharge()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = game.ToNickname();
+            user.Level = 10;
+            game.Run("click Start", "click Map", "click 00ChapterButton", "click White_Dialog", "click Level0", "click Accelerate");
+            Assert.Contains("Label: 2x", game.Show());
+            game.Run("click Accelerate");
+            Assert.Contains("完成首次充值可以开启4倍速战斗", game.Show());
+            Assert.Contains("Label: 1x", game.Show());
+
+            game.Server.MarkPaid(user.Uid, "com.sysalin.cash50", 50);
+            game.Run("click Alpha_MsgBox", "click Manual", "wait 60", "click OK", "click 00ChapterButton", "click Level1", "click Accelerate", "click Accelerate");
+            Assert.Contains("Label: 4x", game.Show());
+        }
+    }
 }

@@ -27,3 +27,23 @@ public class RequestTests
         }
     }
 }
+
+/// <summary>J22: a burst of network errors.</summary>
+public class NetworkErrorTests
+{
+    [Fact]
+    public void FailingGameServerRequestsShowOneBoxAtATime()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.ToMain();
+            game.Server.Stop();
+            game.Run("click Store");
+            string screen = game.Show();
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, "== Alpha_MsgBox"));
+            Assert.Contains("网络连接失败", screen);
+            game.Run("click Alpha_MsgBox", "click Store");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(game.Show(), "== Alpha_MsgBox"));
+        }
+    }
+}

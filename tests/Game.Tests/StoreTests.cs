@@ -37,3 +37,25 @@ public class StoreTests
         }
     }
 }
+
+/// <summary>J19 recharge and pay.</summary>
+public class PayTests
+{
+    [Fact]
+    public void WebPayOpensThePayCenterForThePlayerAndPlatformsSayPayIsClosed()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = game.ToMain();
+            string log = game.Run("click Store", "click Recharge");
+            Assert.Contains("Webview: " + game.Server.Url + "pay/?uid=" + user.Uid + "&nick=" + user.UserName + "&lang=chs&host=" + game.Server.Url + "gs/", log);
+            Assert.False(user.FirstRecharge);
+        }
+        using (GameRun game = new GameRun())
+        {
+            game.ToLogin("GameClient.m_eLoginEngry=Master");
+            game.Run("send GameClient readFileCallback " + game.ConfigText, "send LoginRegisterUI masterLoginCallback uc-token", "click Start", "click Store", "click Recharge");
+            Assert.Contains("充值暂未开放", game.Show());
+        }
+    }
+}
