@@ -20,7 +20,7 @@ public partial class StandInServer
             "HP", 1000 + 100 * user.Level, "LeaderShip", 30 + 2 * user.Level, "DefaultGroup", "1",
             "SalaryCount", user.Salary.Count, "FriendApplyNum", user.FriendApplies, "NewEmail", user.NewEmail, "Boss", BossEvent ? 1 : 0,
             "DevoteActStatus", J("maze", false), "InviteCode", user.InviteCode,
-            "isCardUser", user.CardUser && user.CardExpire > DateTime.Now ? 1 : 0,
+            "isCardUser", CardUser(user) ? 1 : 0,
             "CardExpire", user.CardExpire == DateTime.MinValue ? string.Empty : user.CardExpire.ToString("s"),
             "FreshStep", string.Join(",", fresh), "CardGroups", groups, "Cards", cards);
     }
@@ -93,7 +93,7 @@ public partial class StandInServer
                         records.Add(J("NickName", record["NickName"], "Level", record["Level"], "Url", GameServerUrl + "record.php?do=Get&id=" + record["Id"]));
                 return Reply(user, ToJson(records));
             case "mapstage.ClearMonster":
-                if (!user.CardUser || user.CardExpire <= DateTime.Now)
+                if (!CardUser(user))
                     return Failure("月卡用户才能自动清除");
                 int cleared = 0;
                 foreach (StageState stage in user.Stages.Values)
@@ -127,7 +127,7 @@ public partial class StandInServer
                 user.Mazes[call["MapStageId"]] = new MazeState { FreeReset = reset.FreeReset };
                 return Reply(user, J("Cash", user.Cash));
             case "maze.AutoClear":
-                if (!user.CardUser || user.CardExpire <= DateTime.Now)
+                if (!CardUser(user))
                     return Failure("月卡用户才能自动清除");
                 MazeState auto = Maze(user, call["MapStageId"]);
                 int floors = auto.Clear ? 0 : 4 - auto.Layer;
@@ -176,6 +176,12 @@ public partial class StandInServer
                 return StartOtherBattle(op, call, user);
         }
         return Failure("unknown operation " + op);
+    }
+
+    /// <summary>A monthly card that has not run out.</summary>
+    private static bool CardUser(User user)
+    {
+        return user.CardUser && user.CardExpire > DateTime.Now;
     }
 
     private MazeState Maze(User user, string mapId)
