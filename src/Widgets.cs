@@ -419,7 +419,7 @@ public class TiptopCardDetails : MonoBehaviour
 }
 
 /// <summary>
-/// Rewards collected ("Coins_100", "Card_12", "Cards_62_4", "Rune_3") and shown together in one box.
+/// Rewards collected ("Coins_100", "CoinsExp_100_20", "Card_12", "Cards_62_4", "Rune_3") and shown together in one box.
 /// </summary>
 public static class BonusShow
 {
@@ -473,6 +473,8 @@ public static class BonusShow
                 CardInfo card = Singleton<CardDataBase>.Instance.GetCardForID(parts[1]);
                 string name = card != null ? card.CardName : parts[1];
                 return parts.Length > 2 ? name + " x" + parts[2] : name;
+            case "CoinsExp":
+                return table.GetUIString("bonus_Coins") + " " + parts[1] + " " + table.GetUIString("bonus_Exp") + " " + parts[2];
             case "Coins":
             case "Exp":
             case "Cash":

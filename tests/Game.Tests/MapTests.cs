@@ -79,6 +79,12 @@ public class MapTests
             game.Run("click Manual", "wait 60", "click OK");
             Assert.Equal(50, user.Energy);
             Assert.False(user.Stages["1"].Counter);
+
+            user.Stages["1"].Counter = true;
+            game.Server.MarkPaid(user.Uid, "com.sysalin.cashpackage", 0);
+            game.Run("click Back", "click Map", "click ClearCounter");
+            Assert.Contains("金币 100 经验 20", game.Show());
+            Assert.False(user.Stages["1"].Counter);
         }
     }
 
