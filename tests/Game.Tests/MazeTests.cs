@@ -47,6 +47,11 @@ public class MazeTests
 
             game.Run("click OK", "click Auto");
             Assert.Contains("月卡用户才能使用自动清除", game.Show());
+
+            game.Server.MarkPaid(user.Uid, "com.sysalin.cashpackage", 0);
+            game.Run("click Alpha_MsgBox", "click Back", "click Back", "click Map", "click ButtonMap002", "click 00ChapterButton", "click Auto");
+            Assert.Contains("自动清除获得金币450", game.Show());
+            Assert.True(user.Mazes["2"].Clear);
         }
     }
 
