@@ -104,8 +104,9 @@ public partial class StandInServer
         return J("Opp", (int)code, "UUID", uuid, "Target", target, "Value", value);
     }
 
-    /// <summary>One round: each side's hand waits, a card is drawn, ready cards enter (for a manual
-    /// round only the chosen ones), and every card on the field hits the card across or the hero.</summary>
+    /// <summary>One round: each side draws a card, ready cards enter (for a manual round only the
+    /// chosen ones), every card on the field hits the card across or the hero, and the hand's waits
+    /// count down.</summary>
     private void PlayRound(Battle battle, HashSet<string> chosen)
     {
         battle.Round++;
@@ -113,9 +114,6 @@ public partial class StandInServer
         foreach (Side side in new Side[] { battle.A, battle.D })
         {
             Side other = side == battle.A ? battle.D : battle.A;
-            foreach (BattleCard c in side.Cards)
-                if (c.State == Hand && c.Wait > 0)
-                    ops.Add(Op(OpCode.Op_CardReduceWait, c.UUID, string.Empty, --c.Wait));
             BattleCard drawn = side.Cards.Find(c => c.State == Deck);
             if (drawn != null)
             {
@@ -123,7 +121,7 @@ public partial class StandInServer
                 ops.Add(Op(OpCode.Op_CardWaiting, drawn.UUID, string.Empty, drawn.Wait));
             }
             foreach (BattleCard c in side.Cards)
-                if (c.State == Hand && c.Wait <= 0 && c != drawn && (side != battle.A || chosen == null || chosen.Contains(c.UUID)))
+                if (c.State == Hand && c.Wait <= 0 && (side != battle.A || chosen == null || chosen.Contains(c.UUID)))
                 {
                     c.State = Field;
                     side.Field.Add(c);
@@ -153,6 +151,9 @@ public partial class StandInServer
             }
             side.Field.RemoveAll(c => c.State == Dead);
             other.Field.RemoveAll(c => c.State == Dead);
+            foreach (BattleCard c in side.Cards)
+                if (c.State == Hand && c.Wait > 0)
+                    ops.Add(Op(OpCode.Op_CardReduceWait, c.UUID, string.Empty, --c.Wait));
         }
         if (battle.D.Beaten)
             battle.Win = 1;
@@ -208,6 +209,7 @@ public partial class StandInServer
         if (battle == null || battle.Id != call["battleid"])
             return Failure("战斗不存在");
         HashSet<string> chosen = new HashSet<string>(call["stage"].Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries));
+        user.ManualCards = call["stage"];
         return Play(user, battle, true, chosen);
     }
 

@@ -44,6 +44,8 @@ public partial class StandInServer
         public int Energy = 50;
         public int LostPoint;
         public int NewEmail;
+        /// <summary>The cards the player sent into the last manual round.</summary>
+        public string ManualCards;
         public int FriendApplies;
         public bool CardUser;
         public DateTime CardExpire = DateTime.MinValue;
@@ -116,7 +118,7 @@ public partial class StandInServer
         User user = new User { Key = key, Uid = uid, UserName = userName, InviteCode = "I" + uid };
         foreach (KeyValuePair<string, int> done in new Dictionary<string, int> { { "0", 12 }, { "1", 22 }, { "2", 17 }, { "3", 17 }, { "4", 13 }, { "5", 16 }, { "6", 5 }, { "9", 9 }, { "10", 4 } })
             user.Fresh[done.Key] = done.Value;
-        foreach (string cardId in new string[] { "101", "102", "110" })
+        foreach (string cardId in new string[] { "110", "101", "102" })
             user.Group.Add(AddCard(user, cardId).UserCardId);
         user.Salary.Add(J("AwardType", "1", "AwardValue", "500", "Description", "新手礼金"));
         user.Salary.Add(J("AwardType", "2", "AwardValue", "20", "Description", "新手礼金"));

@@ -19,7 +19,7 @@ public class MainMenuTests
             Assert.Contains("Attack: 310", screen);
             Assert.Contains("NextLevel: Lv.6", screen);
 
-            game.Run("click Slot1");
+            game.Run("click Slot2");
             screen = game.Show();
             Assert.Contains("== TiptopCardDetails", screen);
             Assert.Contains("Name: 森林斥候", screen);

@@ -106,4 +106,22 @@ public class MapTests
             Assert.Contains("Label: 4x", game.Show());
         }
     }
+
+    [Fact]
+    public void AManualRoundSendsTheReadyCardsThePlayerKeeps()
+    {
+        using (GameRun game = new GameRun())
+        {
+            StandInServer.User user = game.ToMain();
+            game.Run("click Map", "click 00ChapterButton", "click White_Dialog", "click Level0");
+            Assert.Contains("a1 山贼 90/300 wait 0 [x]", game.Show());
+            game.Run("click a1");
+            Assert.Contains("a1 山贼 90/300 wait 0 [ ]", game.Show());
+            game.Run("click Manual");
+            Assert.Equal(string.Empty, user.ManualCards);
+
+            game.Run("wait 60", "click OK", "click 00ChapterButton", "click Level1", "click Manual");
+            Assert.Equal("a1", user.ManualCards);
+        }
+    }
 }
