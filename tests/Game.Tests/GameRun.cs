@@ -141,6 +141,17 @@ public sealed class GameRun : IDisposable
         return user;
     }
 
+    /// <summary>Server-side progress for a test: the stages won with every star, and optionally the
+    /// player's cards raised to level 10.</summary>
+    public static void Won(StandInServer.User user, bool strongCards, params string[] stages)
+    {
+        foreach (string stage in stages)
+            user.Stages[stage] = new StandInServer.StageState { Star = 3 };
+        if (strongCards)
+            foreach (StandInServer.UserCard card in user.Cards)
+                card.Level = 10;
+    }
+
     public void Dispose()
     {
         if (Server != null)

@@ -7,8 +7,7 @@ public class MazeTests
     private static StandInServer.User ToMapTwo(GameRun game, bool guideDone)
     {
         StandInServer.User user = game.ToNickname();
-        foreach (string stage in new string[] { "1", "2", "3", "4", "6" })
-            user.Stages[stage] = new StandInServer.StageState { Star = 3 };
+        GameRun.Won(user, false, "1", "2", "3", "4", "6");
         if (guideDone)
         {
             user.Fresh["7"] = 7;

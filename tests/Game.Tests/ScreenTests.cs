@@ -69,9 +69,7 @@ public class ScreenTests
         using (GameRun game = new GameRun())
         {
             StandInServer.User user = game.ToMain();
-            user.Stages["1"] = new StandInServer.StageState { Star = 3 };
-            foreach (StandInServer.UserCard card in user.Cards)
-                card.Level = 10;
+            GameRun.Won(user, true, "1");
             game.Run("click Map", "click 01ChapterButton", "click Level0", "click Manual", "wait 60", "click OK", "wait 1.5");
             string screen = game.Show();
             Assert.Equal(1, Count(screen, "== NoticeUI"));

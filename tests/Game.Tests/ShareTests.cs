@@ -9,10 +9,7 @@ public class ShareTests
         using (GameRun game = new GameRun())
         {
             StandInServer.User user = game.ToMain();
-            foreach (string stage in new string[] { "1", "2", "3" })
-                user.Stages[stage] = new StandInServer.StageState { Star = 3 };
-            foreach (StandInServer.UserCard card in user.Cards)
-                card.Level = 10;
+            GameRun.Won(user, true, "1", "2", "3");
             game.Run("click Map", "click 03ChapterButton", "click Level0", "click Manual", "wait 60");
             Assert.Contains("Result: 战斗胜利", game.Show());
 
