@@ -217,7 +217,10 @@ public class MazeUI : MonoBehaviour
             form.AddField("MapStageId", stageData.MapID);
             HttpClient.Instance.Request("maze.php?do=Show", form, OnGetMazeData);
         }
-        
+        else
+        {
+            UISystem.Instance.OnLoadOK(this.gameObject);
+        }
     }
 
     void Backward()

@@ -196,6 +196,8 @@ public class UISystem
         m_queNotices.Clear();
 
         m_pobjLoadingUI = null;
+        m_bInLoading = false;
+        s_LoadOK = 0;
 
         m_pobjQuitMessageBox = null;
 

@@ -29,6 +29,8 @@ public class LoginTests
             string screen = game.Show();
             Assert.Contains("== MainInterface", screen);
             Assert.Single(game.Server.Users);
+            game.Run("click Map");
+            Assert.Contains("== MapUI", game.Show());
         }
     }
 

@@ -43,8 +43,13 @@ public class MazeTests
             game.Run("click Agree");
             Assert.Equal(80, user.Cash);
             Assert.False(user.Mazes["2"].Done[0]);
+            for (int i = 0; i < 4; i++)
+                game.Run("click OK", "click Reset", "click Agree");
+            Assert.Equal(0, user.Cash);
+            game.Run("click OK", "click Reset", "click Agree");
+            Assert.Contains("钻石不足", game.Show());
 
-            game.Run("click OK", "click Auto");
+            game.Run("click Alpha_MsgBox", "click Auto");
             Assert.Contains("月卡用户才能使用自动清除", game.Show());
 
             game.Server.MarkPaid(user.Uid, "com.sysalin.cashpackage", 0);
