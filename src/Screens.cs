@@ -220,6 +220,7 @@ public class MazeShow : MonoBehaviour
     void OnClickItem(GameObject item)
     {
         int index = int.Parse(item.name.Substring("Item".Length));
+        Singleton<GuideSystem>.Instance.OnEvent(GuideCondition.MazeStairsExplore);
         UISystem.Instance.CreateLayer("Battle/BattleGround", delegate(GameObject layer)
         {
             layer.GetComponent<BattleGround>().StartMazeBattle(this, index, OnBattleResult);

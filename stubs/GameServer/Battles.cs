@@ -1,6 +1,6 @@
 // Stand-in for the game server's battles: both decks are played round by round (draw, wait, enter,
-// attack) until a hero falls or a side has no card left; a manual battle answers its first round,
-// then the rest after the player's chosen cards come in.
+// attack) until a hero falls or a side has no card left; a manual battle answers one round at a
+// time, each after the player's chosen cards come in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -210,7 +210,7 @@ public partial class StandInServer
             return Failure("战斗不存在");
         HashSet<string> chosen = new HashSet<string>(call["stage"].Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries));
         user.ManualCards = call["stage"];
-        return Play(user, battle, true, chosen);
+        return Play(user, battle, call["isManual"] != "1" && call["manual"] != "1", chosen);
     }
 
     private JsonData StartMazeBattle(Call call, User user)

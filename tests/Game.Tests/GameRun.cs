@@ -141,15 +141,13 @@ public sealed class GameRun : IDisposable
         return user;
     }
 
-    /// <summary>Server-side progress for a test: the stages won with every star, and optionally the
-    /// player's cards raised to level 10.</summary>
-    public static void Won(StandInServer.User user, bool strongCards, params string[] stages)
+    /// <summary>From the main menu, wins chapter 1's stages in order on Auto, up to the boss's reward box.</summary>
+    public void WinChapterOne()
     {
-        foreach (string stage in stages)
-            user.Stages[stage] = new StandInServer.StageState { Star = 3 };
-        if (strongCards)
-            foreach (StandInServer.UserCard card in user.Cards)
-                card.Level = 10;
+        Run("click Map", "click 00ChapterButton", "click White_Dialog", "click Level0");
+        for (int stage = 1; stage < 4; stage++)
+            Run("click Auto", "wait 60", "click OK", "wait 1.5", "click 0" + stage + "ChapterButton", "click Level0");
+        Run("click Auto", "wait 60", "click OK", "wait 1.5");
     }
 
     public void Dispose()

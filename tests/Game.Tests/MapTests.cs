@@ -25,7 +25,7 @@ public class MapTests
 
             game.Run("click Accelerate");
             Assert.Contains("到达10级时开启2倍速战斗", game.Show());
-            game.Run("click Alpha_MsgBox", "click Manual", "wait 60");
+            game.Run("click Alpha_MsgBox", "click Auto", "wait 60");
             screen = game.Show();
             Assert.Contains("Result: 战斗胜利", screen);
             Assert.Contains("Coins: 150", screen);
@@ -48,7 +48,7 @@ public class MapTests
         using (GameRun game = new GameRun())
         {
             StandInServer.User first = game.ToMain();
-            game.Run("click Map", "click 00ChapterButton", "click White_Dialog", "click Level0", "click Manual", "wait 60", "click OK");
+            game.Run("click Map", "click 00ChapterButton", "click White_Dialog", "click Level0", "click Auto", "wait 60", "click OK");
 
             game.UseDevice("second");
             game.ToMain();
@@ -70,19 +70,23 @@ public class MapTests
         using (GameRun game = new GameRun())
         {
             StandInServer.User user = game.ToMain();
-            user.Stages["1"] = new StandInServer.StageState { Star = 1, Counter = true };
-            game.Run("click Map", "click ClearCounter");
+            game.WinChapterOne();
+            game.Run("click Alpha_MsgBox", "click Cancel", "click White_Dialog", "click Back", "click Map", "click ClearCounter");
             Assert.Contains("月卡用户才能使用自动清除", game.Show());
+            Assert.True(user.Stages["1"].Counter);
 
+            int energy = user.Energy;
             game.Run("click Alpha_MsgBox", "click 00ChapterButton");
             Assert.Contains("== BattleGround", game.Show());
-            game.Run("click Manual", "wait 60", "click OK");
-            Assert.Equal(50, user.Energy);
+            game.Run("click Auto", "wait 60", "click OK");
+            Assert.Equal(energy, user.Energy);
             Assert.False(user.Stages["1"].Counter);
 
-            user.Stages["1"].Counter = true;
+            game.UseDevice("card user");
+            user = game.ToMain();
             game.Server.MarkPaid(user.Uid, "com.sysalin.cashpackage", 0);
-            game.Run("click Back", "click Map", "click ClearCounter");
+            game.WinChapterOne();
+            game.Run("click Alpha_MsgBox", "click Cancel", "click White_Dialog", "click Back", "click Map", "click ClearCounter");
             Assert.Contains("金币 100 经验 20", game.Show());
             Assert.False(user.Stages["1"].Counter);
         }
@@ -102,7 +106,7 @@ public class MapTests
             Assert.Contains("Label: 1x", game.Show());
 
             game.Server.MarkPaid(user.Uid, "com.sysalin.cash50", 50);
-            game.Run("click Alpha_MsgBox", "click Manual", "wait 60", "click OK", "click 00ChapterButton", "click Level1", "click Accelerate", "click Accelerate");
+            game.Run("click Alpha_MsgBox", "click Auto", "wait 60", "click OK", "click 00ChapterButton", "click Level1", "click Accelerate", "click Accelerate");
             Assert.Contains("Label: 4x", game.Show());
         }
     }
@@ -117,11 +121,13 @@ public class MapTests
             Assert.Contains("a1 山贼 90/300 wait 0 [x]", game.Show());
             game.Run("click a1");
             Assert.Contains("a1 山贼 90/300 wait 0 [ ]", game.Show());
-            game.Run("click Manual");
+            game.Run("click Manual", "click Manual");
             Assert.Equal(string.Empty, user.ManualCards);
+            Assert.Contains("a2 木叶忍者 120/400 wait 0 [x]", game.Show());
 
-            game.Run("wait 60", "click OK", "click 00ChapterButton", "click Level1", "click Manual");
-            Assert.Equal("a1", user.ManualCards);
+            game.Run("click a2", "click Manual");
+            Assert.Equal("a3", user.ManualCards);
+            Assert.Contains("a2 木叶忍者 120/400 wait 0 [ ]", game.Show());
         }
     }
 }

@@ -3,17 +3,12 @@ using Xunit;
 /// <summary>J17 maze, J20 tutorials (the maze guide).</summary>
 public class MazeTests
 {
-    /// <summary>Map 1 cleared and the first stage of map 2 won: the maze stage is open.</summary>
-    private static StandInServer.User ToMapTwo(GameRun game, bool guideDone)
+    /// <summary>Map 1 cleared and the first stage of map 2 won by playing: the maze stage is open.</summary>
+    private static StandInServer.User ToMapTwo(GameRun game)
     {
-        StandInServer.User user = game.ToNickname();
-        GameRun.Won(user, false, "1", "2", "3", "4", "6");
-        if (guideDone)
-        {
-            user.Fresh["7"] = 7;
-            user.Fresh["8"] = 3;
-        }
-        game.Run("click Start", "click Map", "click ButtonMap002");
+        StandInServer.User user = game.ToMain();
+        game.WinChapterOne();
+        game.Run("click Alpha_MsgBox", "click Cancel", "click White_Dialog", "click ButtonMap002", "click 00ChapterButton", "click Level0", "click Auto", "wait 60", "click OK", "wait 1.5");
         return user;
     }
 
@@ -22,15 +17,15 @@ public class MazeTests
     {
         using (GameRun game = new GameRun())
         {
-            StandInServer.User user = ToMapTwo(game, true);
-            game.Run("click 00ChapterButton");
+            StandInServer.User user = ToMapTwo(game);
+            game.Run("click 00ChapterButton", "click White_Dialog", "click White_Dialog", "click 00ChapterButton");
             string screen = game.Show();
             Assert.Contains("== MazeUI", screen);
             Assert.Contains("Floor: 第1层", screen);
 
-            game.Run("click Start");
+            game.Run("click Start", "click White_Dialog", "click White_Dialog");
             Assert.Contains("Floor: 第1层", game.Show());
-            game.Run("click Item0", "click Manual", "wait 60");
+            game.Run("click Item0", "click White_Dialog", "click White_Dialog", "click White_Dialog", "click Auto", "wait 60");
             Assert.Contains("Result: 战斗胜利", game.Show());
             game.Run("click OK");
             Assert.Contains("monster (done)", game.Show());
@@ -64,7 +59,7 @@ public class MazeTests
     {
         using (GameRun game = new GameRun())
         {
-            StandInServer.User user = ToMapTwo(game, false);
+            StandInServer.User user = ToMapTwo(game);
             game.Run("click 00ChapterButton");
             string screen = game.Show();
             Assert.Contains("迷宫指引 4", screen);
@@ -86,6 +81,16 @@ public class MazeTests
             game.Run("click White_Dialog");
             Assert.DoesNotContain("迷宫指引", game.Show());
             Assert.Equal(7, user.Fresh["7"]);
+
+            game.Run("click Item0");
+            Assert.Contains("迷宫指引 1", game.Show());
+            game.Run("click White_Dialog");
+            Assert.Contains("迷宫指引 2", game.Show());
+            game.Run("click White_Dialog");
+            Assert.Contains("迷宫指引 3", game.Show());
+            game.Run("click White_Dialog");
+            Assert.DoesNotContain("迷宫指引", game.Show());
+            Assert.Equal(3, user.Fresh["8"]);
         }
     }
 }

@@ -68,9 +68,9 @@ public class ScreenTests
     {
         using (GameRun game = new GameRun())
         {
-            StandInServer.User user = game.ToMain();
-            GameRun.Won(user, true, "1");
-            game.Run("click Map", "click 01ChapterButton", "click Level0", "click Manual", "wait 60", "click OK", "wait 1.5");
+            game.ToMain();
+            game.Run("click Map", "click 00ChapterButton", "click White_Dialog", "click Level0", "click Auto", "wait 60", "click OK", "wait 1.5");
+            game.Run("click 01ChapterButton", "click Level0", "click Auto", "wait 60", "click OK", "wait 1.5");
             string screen = game.Show();
             Assert.Equal(1, Count(screen, "== NoticeUI"));
             Assert.Contains("新关卡已开启：河边", screen);

@@ -9,11 +9,7 @@ public class ShareTests
         using (GameRun game = new GameRun())
         {
             StandInServer.User user = game.ToMain();
-            GameRun.Won(user, true, "1", "2", "3");
-            game.Run("click Map", "click 03ChapterButton", "click Level0", "click Manual", "wait 60");
-            Assert.Contains("Result: 战斗胜利", game.Show());
-
-            game.Run("click OK");
+            game.WinChapterOne();
             Assert.Contains("梦魇", game.Show());
             game.Run("click Alpha_MsgBox");
             Assert.Contains("我通关了【木叶村】", game.Show());
