@@ -230,10 +230,15 @@ public class AccountLogin_Register : MonoBehaviour
 	
 	/// <summary>
 	/// Fetches a challenge token, then its image; the collider stays off until the new image is
-	/// shown so taps cannot request overlapping refreshes.
+	/// shown so taps cannot request overlapping refreshes. Nothing is fetched while no captcha is in
+	/// use.
 	/// </summary>
 	private void GetCaptcha()
 	{
+		if (!m_bNeedCaptcha)
+		{
+			return;
+		}
 		//获取验证码
 		//关掉Collider，不让玩家点击验证码图片
 		if (m_pobjCaptchaTex.collider != null)
@@ -344,14 +349,26 @@ public class AccountLogin_Register : MonoBehaviour
 	
 	
 	/// <summary>
-	/// On UC and KY platforms the choice is ignored; otherwise an id absent from m_GameServers
-	/// leaves the current choice unchanged.
+	/// On UC and KY platforms the choice is ignored; in SPP mode it becomes SPP's selected server;
+	/// otherwise an id absent from m_GameServers leaves the current choice unchanged.
 	/// </summary>
 	public void SetSelect(string id)
 	{
 		if(GameClient.Instance.hasPlatform(GameClient.MasterPlatform.UC) || GameClient.Instance.hasPlatform(GameClient.MasterPlatform.KY))
 		{
 			
+		}
+		else if(GameClient.Instance.isSpp)
+		{
+			LitJson.JsonData servers = Renbemex.SPP.m_serverlist_data["serverlist"];
+			for (int i = 0; i < servers.Count; i++)
+			{
+				if (servers[i]["ServerId"].ToString().Equals(id))
+				{
+					Renbemex.SPP.m_currSelectServerId = id;
+					m_labelNowServer.text = servers[i]["ServerName"].ToString();
+				}
+			}
 		}
 		else
 		{

@@ -133,6 +133,7 @@ public class AccountLogin_ServerList : MonoBehaviour
 		m_strSelectID = id;
 		//还需要告诉上次窗口，否则确定按钮还记得以前的数据
 		BroadcastMessage("OnSelectServer", m_strSelectID, SendMessageOptions.DontRequireReceiver);
+		UISystem.Instance.BroadcastMessage("SetSelect", m_strSelectID);
 	}
 	
 	private void OnClickOk()

@@ -1,11 +1,13 @@
+using System.Collections;
 using LitJson;
+using UnityEngine;
 
 namespace Renbemex
 {
 	/// <summary>
 	/// Client of the passport service: each call posts {"serviceName", "callPara"} as JSON to the
-	/// passport URL and answers a CallbackData whose data is the reply ({"returnCode",
-	/// "returnObjs"}); res stays -1 when nothing came back.
+	/// passport URL with its own WWW, as SPP does, and answers a CallbackData whose data is the reply
+	/// ({"returnCode", "returnObjs"}); res stays -1 when nothing came back, and the caller shows it.
 	/// </summary>
 	public static class PassPort
 	{
@@ -18,6 +20,7 @@ namespace Renbemex
 		private static string m_strGameName = string.Empty;
 		private static string m_strLocale = string.Empty;
 		private static string m_strOrigin = string.Empty;
+		private static Hashtable m_hashHeaders = new Hashtable();
 
 		public static void Init(string url, string udid, string clientType, string releaseChannel, string gameName, string locale, string origin)
 		{
@@ -28,6 +31,7 @@ namespace Renbemex
 			m_strGameName = gameName;
 			m_strLocale = locale;
 			m_strOrigin = origin;
+			m_hashHeaders["Content-Type"] = "application/json";
 		}
 
 		private static JsonData CallPara()
@@ -47,20 +51,25 @@ namespace Renbemex
 			JsonData call = new JsonData();
 			call["serviceName"] = serviceName;
 			call["callPara"] = para;
-			HttpClient.Instance.RequestUrlJson(m_strUrl, call, delegate(JsonData ret)
+			GameClient.Instance.StartCoroutine(_Call(call, cb));
+		}
+
+		private static IEnumerator _Call(JsonData call, OnCallback cb)
+		{
+			WWW www = new WWW(m_strUrl, System.Text.Encoding.UTF8.GetBytes(call.ToJson()), m_hashHeaders);
+			yield return www;
+			CallbackData data = new CallbackData();
+			if (!string.IsNullOrEmpty(www.error))
 			{
-				CallbackData data = new CallbackData();
-				if (ret != null)
-				{
-					data.res = 0;
-					data.data = ret;
-				}
-				else
-				{
-					data.errMsg = "no reply";
-				}
-				cb(data);
-			});
+				DebugLog.Log(www.error);
+				data.errMsg = www.error;
+			}
+			else
+			{
+				data.data = HttpClient.Instance.Process(www);
+				data.res = data.data != null ? 0 : -2;
+			}
+			cb(data);
 		}
 
 		/// <summary>
@@ -128,6 +137,24 @@ namespace Renbemex
 			para["challenge"] = challenge ?? string.Empty;
 			para["captcha"] = captcha ?? string.Empty;
 			Call("activeGame", para, cb);
+		}
+
+		public static void BindAccount(string username, string password, OnCallback cb)
+		{
+			JsonData para = CallPara();
+			para["uid"] = UserPassportData.Uid;
+			para["userName"] = username;
+			para["userPassword"] = password;
+			Call("bindAccount", para, cb);
+		}
+
+		public static void ChangePwd(string oldPassword, string newPassword, OnCallback cb)
+		{
+			JsonData para = CallPara();
+			para["uid"] = UserPassportData.Uid;
+			para["userPassword"] = oldPassword;
+			para["newPassword"] = newPassword;
+			Call("changePwd", para, cb);
 		}
 
 		public static void ForgetPwd(string username, OnCallback cb)

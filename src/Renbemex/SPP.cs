@@ -285,7 +285,7 @@ namespace Renbemex
 			HttpClient.Instance.GenCookie();            
 			HttpClient.Instance.RequestUrl(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=login", form, (Response ret)=>
 			{
-				if(ret.Body["retcode"].ToString().Equals("0")){
+				if(!ret.NetError && ret.Body["retcode"].ToString().Equals("0")){
 					if(ret.Body.Contains("data") && ret.Body["data"]!=null){
 											
 						UserPassportData.writeSPP(ret.Body["data"]["puinfo"].ToJson());

@@ -27,9 +27,10 @@ public partial class StandInServer
 
     private string GameServerUrl { get { return Url + "gs/"; } }
 
-    private JsonData ServerEntry()
+    /// <summary>Game servers 1 and 2 are both this server.</summary>
+    private JsonData ServerEntry(string id = "1")
     {
-        return J("GS_ID", "1", "GS_NAME", "Stand-in 1", "GS_IP", GameServerUrl, "GS_STATUS", "1", "GS_CHAT_IP", "127.0.0.1", "GS_CHAT_PORT", "0");
+        return J("GS_ID", id, "GS_NAME", "Stand-in " + id, "GS_IP", GameServerUrl, "GS_STATUS", "1", "GS_CHAT_IP", "127.0.0.1", "GS_CHAT_PORT", "0");
     }
 
     private static Account Find(Dictionary<string, Account> accounts, Predicate<Account> match)
@@ -85,6 +86,7 @@ public partial class StandInServer
             case "getServerList":
                 JsonData list = new JsonData();
                 list.Add(ServerEntry());
+                list.Add(ServerEntry("2"));
                 return PassportReply("0", J("GAME_SERVER", list.ToJson(), "RECOMMENT_SERVER_ID", "1", "NEED_CAPTCHA", "N"));
             case "checkCaptcha":
                 return PassportReply(P("response") != string.Empty ? "0" : "60022", null);
@@ -98,6 +100,19 @@ public partial class StandInServer
                 return PassportLogin(created);
             case "forgetPwd":
                 return PassportReply(byName != null ? "0" : "90101", null);
+            case "bindAccount":
+                Account guest;
+                if (byName != null || !PassportAccounts.TryGetValue(P("uid"), out guest))
+                    return PassportReply("90102", null);
+                guest.UserName = P("userName");
+                guest.Password = P("userPassword");
+                return PassportReply("0", null);
+            case "changePwd":
+                Account owner;
+                if (!PassportAccounts.TryGetValue(P("uid"), out owner) || owner.Password != P("userPassword"))
+                    return PassportReply("90103", null);
+                owner.Password = P("newPassword");
+                return PassportReply("0", null);
             case "yibaoPay":
                 Orders.Add(J("uid", P("uid"), "productId", P("productId"), "amount", P("amount"), "card", P("cardName"), "paid", false));
                 return PassportReply("60031", null);
@@ -125,7 +140,8 @@ public partial class StandInServer
         {
             case "serverlist":
                 JsonData list = new JsonData();
-                list.Add(J("ServerId", "1", "ServerName", "Stand-in 1", "ServerUrl", GameServerUrl, "ServerChatHost", "127.0.0.1", "ServerChatPort", "0"));
+                for (int id = 1; id <= 2; id++)
+                    list.Add(J("ServerId", id.ToString(), "ServerName", "Stand-in " + id, "ServerUrl", GameServerUrl, "ServerChatHost", "127.0.0.1", "ServerChatPort", "0"));
                 return J("retcode", "0", "data", J("defaultsid", 1, "serverlist", list));
             case "slogin":
                 Account device = Find(SppAccounts, a => a.Udid == call["imei"] && a.UserName == null);
@@ -139,7 +155,9 @@ public partial class StandInServer
             case "reg":
                 if (byName != null)
                     return SppError("2", "用户名已存在");
-                return SppLoginData(Create(SppAccounts, call["uname"], call["upassword"], call["imei"]));
+                Account registered = Create(SppAccounts, call["uname"], call["upassword"], call["imei"]);
+                registered.Server = call["ServerId"];
+                return SppLoginData(registered);
             case "changepwd":
                 Account owner;
                 if (!SppAccounts.TryGetValue(call["PUID"], out owner) || owner.Password != call["uoldpassword"])

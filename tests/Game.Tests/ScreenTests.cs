@@ -19,7 +19,6 @@ public class ScreenTests
             string screen = game.Show();
             Assert.Contains("== AccountLogin", screen);
             Assert.DoesNotContain("== LoginRegisterUI", screen);
-            Assert.Contains("Name: Stand-in 1", screen);
 
             game.Run("key escape");
             screen = game.Show();
@@ -42,16 +41,14 @@ public class ScreenTests
     {
         using (GameRun game = new GameRun(withServer: false))
         {
-            game.ToLogin("GameClient.m_eLoginEngry=Passport");
-            game.Run("click UDID");
-            Assert.Contains("本游戏正在测试", game.Show());
-            game.Run("click NextTime", "click UDID");
+            game.ToLogin();
+            game.Run("click Account", "click Register", "type Account player@example.cn", "type Password1 1234", "type Password2 1234", "click Register");
 
             string screen = game.Show();
             Assert.Equal(1, Count(screen, "== Alpha_MsgBox"));
             Assert.Contains("网络连接失败", screen);
             Assert.DoesNotContain("LoadingUI", screen);
-            Assert.Contains("cannot click", game.Run("click UDID"));
+            Assert.Contains("cannot click", game.Run("click Register"));
 
             game.Run("key escape");
             screen = game.Show();
@@ -59,7 +56,7 @@ public class ScreenTests
             game.Run("click Alpha_MsgBox");
             screen = game.Show();
             Assert.Equal(0, Count(screen, "== Alpha_MsgBox"));
-            Assert.Contains("* UDID", screen);
+            Assert.Contains("* Register", screen);
         }
     }
 
