@@ -746,6 +746,11 @@ public class GameClient : MonoBehaviour
     public void logOutCallBack(string ret)
     {
     }
+    // UC SDK 初始化结果: "0" 成功
+    public void initSDKCallback(string ret)
+    {
+        SppUCSDKInited = ret == "0" ? UCSppInitStatus.Inited : UCSppInitStatus.InitFailed;
+    }
     #region 关闭充值界面回调函数
     public void closePayCallback(string ret)
     {

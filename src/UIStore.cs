@@ -392,6 +392,7 @@ public class UIStore : MonoBehaviour
             m_labelCoins.text = UserData.Instance.Info.Coins.ToString();
             m_labelCash.text = UserData.Instance.Info.Cash.ToString();
             m_labelTicket.text = UserData.Instance.Info.Ticket.ToString();
+            AddBuyGoodsCount(m_strSelectID);
 
             m_strCardIDs = (string)ret.Data;
             if ( ret.Body.Contains( "chips" ) )

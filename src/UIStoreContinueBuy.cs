@@ -142,6 +142,7 @@ public class UIStoreContinueBuy : MonoBehaviour {
             m_labelCoins.text = UserData.Instance.Info.Coins.ToString();
             m_labelCash.text = UserData.Instance.Info.Cash.ToString();
             m_labelTicket.text = UserData.Instance.Info.Ticket.ToString();
+            m_UIStore.AddBuyGoodsCount(m_strGoodsID);
 
             m_strCardIDs = (string)ret.Data;
             // Reset so fragments from an earlier buy are not shown when this response has no

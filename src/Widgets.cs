@@ -323,7 +323,7 @@ public class TiptopCardDetails : MonoBehaviour
             details.m_sprButton0.spriteName = btn0 ?? "round_queding";
             details.m_sprButton1.gameObject.SetActive(btn1 != null);
             details.m_sprButton1.spriteName = btn1 ?? string.Empty;
-            details.m_objSkip.SetActive(bSkip && details.m_listCards.Count > 1);
+            details.m_objSkip.SetActive(bSkip);
             details.Show(0);
         });
     }

@@ -46,17 +46,18 @@ namespace Renbemex
 			return para;
 		}
 
-		private static void Call(string serviceName, JsonData para, OnCallback cb)
+		/// <summary>Posts to the login passport, or to the given URL (the pay passport).</summary>
+		private static void Call(string serviceName, JsonData para, OnCallback cb, string url = null)
 		{
 			JsonData call = new JsonData();
 			call["serviceName"] = serviceName;
 			call["callPara"] = para;
-			GameClient.Instance.StartCoroutine(_Call(call, cb));
+			GameClient.Instance.StartCoroutine(_Call(url ?? m_strUrl, call, cb));
 		}
 
-		private static IEnumerator _Call(JsonData call, OnCallback cb)
+		private static IEnumerator _Call(string url, JsonData call, OnCallback cb)
 		{
-			WWW www = new WWW(m_strUrl, System.Text.Encoding.UTF8.GetBytes(call.ToJson()), m_hashHeaders);
+			WWW www = new WWW(url, System.Text.Encoding.UTF8.GetBytes(call.ToJson()), m_hashHeaders);
 			yield return www;
 			CallbackData data = new CallbackData();
 			if (!string.IsNullOrEmpty(www.error))
@@ -173,7 +174,7 @@ namespace Renbemex
 			para["amount"] = amount;
 			para["productId"] = productId;
 			para["cardName"] = cardName;
-			Call("yibaoPay", para, cb);
+			Call("yibaoPay", para, cb, GameClient.Instance.m_strPassPortPayURL);
 		}
 	}
 }

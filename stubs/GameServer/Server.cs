@@ -120,6 +120,8 @@ public partial class StandInServer
                 call.SetCookie = "pp-" + Guid.NewGuid().ToString("N");
             else if (call.Path.StartsWith("/gs/"))
                 reply = Game(call).ToJson();
+            else if (call.Path.StartsWith("/pay/") && request.HttpMethod == "POST")
+                reply = Passport(JsonMapper.ToObject(call.Body)).ToJson();
             else if (call.Path.StartsWith("/pay/"))
             {
                 reply = "<html><body>Pay center: no payment can be made here; orders stay unpaid.</body></html>";

@@ -1,7 +1,8 @@
 // Stand-ins for the device's native plugins and platform SDKs: UC game SDK, MAT tracking, Tencent
 // login, the KuaiYong pay view, the web view, Loom and the Android connector. They sign in and pay
 // nobody: each call is logged, and an SDK's answer comes back only as a native callback
-// (SendMessage), which the player's `send` command plays. Payment always ends unpaid.
+// (SendMessage), which the player's `send` command plays; only the UC init answers by itself.
+// Payment always ends unpaid.
 using UnityEngine;
 
 public static class UCConfig
@@ -27,6 +28,8 @@ public static class UCGameSdk
     public static void initSDK(bool debugMode, int logLevel, int cpid, int gameid, int serverid, string servername, bool enablePayHistory, bool enableLogout)
     {
         Debug.Log("UCGameSdk.initSDK " + cpid + "/" + gameid + "/" + serverid);
+        // The native side answers the init through GameClient's callback: "0" is ready.
+        GameObject.Find("GameClient").SendMessage("initSDKCallback", "0");
     }
 
     public static void login(bool enableGameAccount, string gameAccountTitle)

@@ -133,11 +133,12 @@ public sealed class GameRun : IDisposable
         return newest;
     }
 
-    /// <summary>A new player all the way to the main menu.</summary>
+    /// <summary>A new player all the way to the main menu, named so that no two players of a run
+    /// draw the same random name.</summary>
     public StandInServer.User ToMain(params string[] sets)
     {
         StandInServer.User user = ToNickname(sets);
-        Run("click Start");
+        Run("type Name 玩家" + Server.Users.Count, "click Start");
         return user;
     }
 

@@ -5,11 +5,14 @@ public class PlatformTests
 {
     private const string Master = "GameClient.m_eLoginEngry=Master";
 
-    /// <summary>The UC SDK has answered with a token: what the native side sends.</summary>
+    /// <summary>Account opens the UC login once the SDK's init has answered; the SDK then answers
+    /// with a token: what the native side sends.</summary>
     private static void SdkLogin(GameRun game, string token)
     {
         game.ToLogin(Master);
-        game.Run("send GameClient readFileCallback " + game.ConfigText.Replace("\n", " "), "send LoginRegisterUI masterLoginCallback " + token);
+        game.Run("send GameClient readFileCallback " + game.ConfigText.Replace("\n", " "));
+        Assert.Contains("UCGameSdk.login", game.Run("click Account"));
+        game.Run("send LoginRegisterUI masterLoginCallback " + token);
     }
 
     [Fact]
@@ -31,11 +34,11 @@ public class PlatformTests
     }
 }
 
-/// <summary>J9 Facebook login.</summary>
+/// <summary>J9 Facebook and VK login.</summary>
 public class SocialLoginTests
 {
     [Fact]
-    public void FacebookSignInLogsThePassportAccountInAndARefusalSaysSo()
+    public void FacebookAndVkSignInLogThePassportAccountInAndARefusalSaysSo()
     {
         using (GameRun game = new GameRun(language: "en"))
         {
@@ -50,6 +53,13 @@ public class SocialLoginTests
 
             game.SetStatic("Sdk", "SocialSignIn", "Refuse", false);
             game.Run("click Alpha_MsgBox", "click Facebook");
+            Assert.Contains("== SetNickUI", game.Show());
+            Assert.Single(game.Server.PassportAccounts);
+        }
+        using (GameRun game = new GameRun(language: "ru"))
+        {
+            game.ToLogin("GameClient.m_eLoginEngry=Passport");
+            game.Run("click VK");
             Assert.Contains("== SetNickUI", game.Show());
             Assert.Single(game.Server.PassportAccounts);
         }
