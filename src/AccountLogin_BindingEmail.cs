@@ -47,18 +47,8 @@ public class AccountLogin_BindingEmail : MonoBehaviour
 		Renbemex.PassPort.BindAccount(name, password, callback =>
 		{
 			UISystem.Instance.OnLoadOK(this.gameObject);
-			if (!callback.Success)
+			if (RenbemexSDK.ShowPassportReply(callback, "passport_BindOK"))
 			{
-				//通讯出错
-				RenbemexSDK.ShowAlphaMsgBox("http_io");
-			}
-			else if (!callback.data["returnCode"].Equals("0"))
-			{
-				RenbemexSDK.ShowAlphaMsgBox("passport_" + callback.data["returnCode"].ToString());
-			}
-			else
-			{
-				RenbemexSDK.ShowAlphaMsgBox("passport_BindOK");
 				UISystem.Instance.Backward(this.gameObject);
 			}
 		});

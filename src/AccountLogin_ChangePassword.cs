@@ -50,18 +50,8 @@ public class AccountLogin_ChangePassword : MonoBehaviour
 		Renbemex.PassPort.ChangePwd(oldPassword, password1, callback =>
 		{
 			UISystem.Instance.OnLoadOK(this.gameObject);
-			if (!callback.Success)
+			if (RenbemexSDK.ShowPassportReply(callback, "passport_ChangePwdOK"))
 			{
-				//通讯出错
-				RenbemexSDK.ShowAlphaMsgBox("http_io");
-			}
-			else if (!callback.data["returnCode"].Equals("0"))
-			{
-				RenbemexSDK.ShowAlphaMsgBox("passport_" + callback.data["returnCode"].ToString());
-			}
-			else
-			{
-				RenbemexSDK.ShowAlphaMsgBox("passport_ChangePwdOK");
 				UISystem.Instance.Backward(this.gameObject);
 			}
 		});

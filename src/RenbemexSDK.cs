@@ -69,4 +69,15 @@ public class RenbemexSDK
             layer.GetComponent<Alpha_MsgBox>().Init(id, "dialog_sclose");
         });
     }
+
+    /// <summary>
+    /// Shows what a passport call answered: http_io when nothing came back, the code's message on a
+    /// refusal, okId on success. True on success.
+    /// </summary>
+    public static bool ShowPassportReply(Renbemex.CallbackData data, string okId)
+    {
+        string id = !data.Success ? "http_io" : !data.data["returnCode"].Equals("0") ? "passport_" + data.data["returnCode"] : okId;
+        ShowAlphaMsgBox(id);
+        return id == okId;
+    }
 }
