@@ -230,8 +230,8 @@ public class AccountLogin_Register : MonoBehaviour
 	
 	/// <summary>
 	/// Fetches a challenge token, then its image; the collider stays off until the new image is
-	/// shown so taps cannot request overlapping refreshes. Nothing is fetched while no captcha is in
-	/// use.
+	/// shown or the challenge fails, so taps cannot request overlapping refreshes. Nothing is
+	/// fetched while no captcha is in use.
 	/// </summary>
 	private void GetCaptcha()
 	{
@@ -251,6 +251,10 @@ public class AccountLogin_Register : MonoBehaviour
 		{
 			if (!string.IsNullOrEmpty(www.error))
 			{
+				if (m_pobjCaptchaTex.collider != null)
+				{
+					m_pobjCaptchaTex.collider.enabled = true;
+				}
 				return;
 			}
 			

@@ -48,6 +48,7 @@ public class ExUIMenuBtn : MonoBehaviour {
 	}
 	
 	public void SetMenuSelect(int index){
+			m_bIsSelect = index == m_n32Index;
 			if(index == m_n32Index)
 			{
 				m_btnSprite.spriteName = m_strSelectSprite;

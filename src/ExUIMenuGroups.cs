@@ -170,6 +170,10 @@ public class ExUIMenuGroups : MonoBehaviour {
 						// Each pack's index is rewritten to its list position, which is the value
 						// a click reports back as the selected goods.
 						goods.index = i ;
+						if(payID == m_YiBaoPayID){
+							yiBaoAddGoods(i, goodsIndex, goods);
+							continue;
+						}
 						GameObject go = m_ExUIMenuBtn[goodsIndex].CreateElement(goods);
 						go.transform.parent = m_GridGoods.transform;
 						go.transform.localPosition = Vector3.zero;
@@ -264,7 +268,7 @@ public class ExUIMenuGroups : MonoBehaviour {
 				// Reverses the encoding above; with 15 names, 33 gives pack 2 and card name 3.
 				int index = m_n32SelectGoods / m_yiBaoPayName.Length;
 				int banknameIndex = m_n32SelectGoods % m_yiBaoPayName.Length;
-				if(index >= 0 && index < m_DicGoods[menuPayID].Count){
+				if(m_n32SelectGoods >= 0 && index < m_DicGoods[menuPayID].Count){
 					GoodsData goods = m_DicGoods[menuPayID][index];
 					return new GoodsData () { index = goods.index,
 						productName = m_yiBaoPayName[banknameIndex],

@@ -391,9 +391,9 @@ public class GameClient : MonoBehaviour
         ShareSDK.open("YOUR_SHARESDK_APP_KEY");
 
         Hashtable sinaConf = new Hashtable();
-        sinaConf.Add("app_key", "YOUR_WEIBO_APP_KEY");
-        sinaConf.Add("app_secret", "YOUR_WEIBO_APP_SECRET");
-        sinaConf.Add("redirect_uri", "http://t0.game-two.example/weibo.php"); 
+        sinaConf.Add("app_key", m_strSinaAppKey);
+        sinaConf.Add("app_secret", m_strSinaAppSectret);
+        sinaConf.Add("redirect_uri", m_strSinaRedirectUrl); 
         ShareSDK.setPlatformConfig(PlatformType.SinaWeibo, sinaConf);
 
         if (hasPlatform(MasterPlatform.UC))
@@ -445,11 +445,11 @@ public class GameClient : MonoBehaviour
 
         if (isPause)
         {            
-            cancelNotification();
+            setNotification();
         }
         else
         {            
-            setNotification();
+            cancelNotification();
         }        
     }
 
@@ -673,6 +673,7 @@ public class GameClient : MonoBehaviour
         }
         else if (ret.Ret == 10006)
         {
+            m_bHasErrorBox = false;
             return;
         }
         UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox",

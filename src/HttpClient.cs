@@ -216,9 +216,8 @@ public class Response2
 	{
 		get
 		{
-			// This is a direct cast, so a missing or non-integer "ret" throws. Success checks for
-			// null before reading it.
-			return (int)m_pobjData["ret"];
+			// A missing "ret" gives -1, as in Response. Success checks for null before reading it.
+			return m_pobjData.Contains("ret") ? (int)m_pobjData["ret"] : -1;
 		}
 	}
 	
@@ -322,8 +321,8 @@ public class HttpClient : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Adds the cookie saved from the last filtered reply. Headers are shared by every request, so
-	/// the same cookie goes to outside URLs too.
+	/// Adds the cookie saved from the last filtered reply. Headers are shared by every request;
+	/// requests to outside URLs are sent without the cookie.
 	/// </summary>
 	public void GenCookie()
 	{
@@ -332,7 +331,6 @@ public class HttpClient : MonoBehaviour
 			m_hashHeaders["Cookie"] = m_strCookie;
 		}
 		
-		// JSON posts send this header too; they are not passed a separate content type.
 		m_hashHeaders["Content-Type"] = "application/x-www-form-urlencoded";
 	}
 	
@@ -395,7 +393,10 @@ public class HttpClient : MonoBehaviour
 	private IEnumerator Post(string url, WWWForm data, OnResponse callback, bool bFilter)
 	{
 		// An empty form is sent as a null body, which WWW turns into a GET.
-		WWW www = new WWW(url, data != null && data.data.Length > 0 ? data.data : null, m_hashHeaders);
+		Hashtable headers = (Hashtable)m_hashHeaders.Clone();
+		if (!bFilter)
+			headers.Remove("Cookie");
+		WWW www = new WWW(url, data != null && data.data.Length > 0 ? data.data : null, headers);
 		
 		yield return www;
 		
@@ -509,9 +510,8 @@ public class HttpClient : MonoBehaviour
 		{
 			m_pobjResponse2.Init(obj);
 			
-			// An absent "ret" makes this indexer throw, before the callback runs.
-			if (!obj["ret"].Equals(0))
-				DebugLog.Log ("Operation \"" + url + "\" failed because " + obj["ret"].ToString());
+			if (m_pobjResponse2.Ret != 0)
+				DebugLog.Log ("Operation \"" + url + "\" failed because " + m_pobjResponse2.Ret);
 			
 			// The error handler runs on every Request2 reply, success included, not just on
 			// failures.
@@ -546,7 +546,9 @@ public class HttpClient : MonoBehaviour
 			buff = System.Text.Encoding.UTF8.GetBytes(data.ToJson());
 		}
 		
-		WWW www = new WWW(url, buff, m_hashHeaders);
+		Hashtable headers = new Hashtable();
+		headers["Content-Type"] = "application/json";
+		WWW www = new WWW(url, buff, headers);
 		
 		yield return www;
 		

@@ -136,13 +136,15 @@ public class LoginRegisterUI : MonoBehaviour
 			}
 	}
 	/// <summary>
-	/// ShowPrivacy always returns false here, so "next time" only closes the prompt and does not
-	/// log in.
+	/// "Next time" closes the prompt and goes on with the device login unless a privacy box is shown.
 	/// </summary>
 	void OnNextTimeClick()
 	{
 		m_pobjPlaytesting.SetActive(false);
-		ShowPrivacy ();
+		if (!ShowPrivacy ())
+		{
+			UDIDLogin();
+		}
 	}
 	void OnRegisterClick()
 	{
@@ -422,12 +424,14 @@ public class LoginRegisterUI : MonoBehaviour
 									}
 									else
 									{
-											// If this request fails, nothing dismisses the loading
-											// overlay.
 											HttpClient.Instance.Request("user.php?do=GetUserinfo&OpenCardChip=1",  null, delegate(Response retInfo) {
 													if (retInfo.Success)
 													{
 															GameClient.Instance.LoadScene("update");
+													}
+													else
+													{
+															UISystem.Instance.OnLoadOK(gameObject);
 													}
 											});
 									}

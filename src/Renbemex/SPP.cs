@@ -315,7 +315,9 @@ namespace Renbemex
 			
 			
 			
-			WWW www = new WWW(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=login" + "&gamename="+m_strGameName+"&ServerId="+m_currSelectServerId+"&lang="+m_strLocale+"&mac=" + GameClient.Instance.m_deviceMac + "&imei=" + m_UDID + "&myp=" + m_strOrigin + "&myl=" + m_strLocale + "&uname=" + WWW.EscapeURL(username) + "&upassword=" + WWW.EscapeURL(password), null, m_hashHeaders);
+			WWWForm form = new WWWForm();
+			form.AddField("upassword", password);
+			WWW www = new WWW(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=login" + "&gamename="+m_strGameName+"&ServerId="+m_currSelectServerId+"&lang="+m_strLocale+"&mac=" + GameClient.Instance.m_deviceMac + "&imei=" + m_UDID + "&myp=" + m_strOrigin + "&myl=" + m_strLocale + "&uname=" + WWW.EscapeURL(username), form.data, m_hashHeaders);
 			yield return www;
 
 			SPPCallbackData data = new SPPCallbackData();
@@ -376,7 +378,9 @@ namespace Renbemex
 			m_JsPassPortCall["serviceName"] = (JsonData)"activeGame"; 
 			
 			
-			WWW www = new WWW(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=reg" + "&gamename="+m_strGameName+"&ServerId="+m_currSelectServerId+"&lang="+m_strLocale+"&mac=" + GameClient.Instance.m_deviceMac + "&imei=" + m_UDID + "&myp=" + m_strOrigin + "&myl=" + m_strLocale + "&uname=" + WWW.EscapeURL(username) + "&upassword=" + WWW.EscapeURL(password), null, m_hashHeaders);
+			WWWForm form = new WWWForm();
+			form.AddField("upassword", password);
+			WWW www = new WWW(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=reg" + "&gamename="+m_strGameName+"&ServerId="+m_currSelectServerId+"&lang="+m_strLocale+"&mac=" + GameClient.Instance.m_deviceMac + "&imei=" + m_UDID + "&myp=" + m_strOrigin + "&myl=" + m_strLocale + "&uname=" + WWW.EscapeURL(username), form.data, m_hashHeaders);
 			yield return www;
 
 			SPPCallbackData data = new SPPCallbackData();
@@ -444,7 +448,10 @@ namespace Renbemex
 			
 			
 			
-			WWW www = new WWW(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=changepwd" + "&gamename="+m_strGameName+"&ServerId="+m_currSelectServerId+"&lang="+m_strLocale+"&myp=" + m_strOrigin + "&myl=" + m_strLocale + "&PUID=" + UserPassportData.m_spp_info.PUID + "&upassword=" + WWW.EscapeURL(newPassword) + "&uoldpassword=" + WWW.EscapeURL(oldPassword), null, m_hashHeaders);
+			WWWForm form = new WWWForm();
+			form.AddField("upassword", newPassword);
+			form.AddField("uoldpassword", oldPassword);
+			WWW www = new WWW(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=changepwd" + "&gamename="+m_strGameName+"&ServerId="+m_currSelectServerId+"&lang="+m_strLocale+"&myp=" + m_strOrigin + "&myl=" + m_strLocale + "&PUID=" + UserPassportData.m_spp_info.PUID, form.data, m_hashHeaders);
 			yield return www;
 
 			SPPCallbackData data = new SPPCallbackData();
@@ -481,7 +488,9 @@ namespace Renbemex
 		
 		private static IEnumerator _BindAccount(string username, string password, SPPCallback cb)
 		{			
-			WWW www = new WWW(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=bind" + "&gamename="+m_strGameName+"&ServerId="+m_currSelectServerId+"&lang="+m_strLocale+"&myp=" + m_strOrigin + "&myl=" + m_strLocale + "&mac=" + GameClient.Instance.m_deviceMac + "&imei=" + m_UDID + "&uname=" + WWW.EscapeURL(username) + "&upassword=" + WWW.EscapeURL(password), null, m_hashHeaders);
+			WWWForm form = new WWWForm();
+			form.AddField("upassword", password);
+			WWW www = new WWW(GameClient.Instance.m_strPassPortLoginURL + "spp.php?do=bind" + "&gamename="+m_strGameName+"&ServerId="+m_currSelectServerId+"&lang="+m_strLocale+"&myp=" + m_strOrigin + "&myl=" + m_strLocale + "&mac=" + GameClient.Instance.m_deviceMac + "&imei=" + m_UDID + "&uname=" + WWW.EscapeURL(username), form.data, m_hashHeaders);
 			yield return www;
 
 			SPPCallbackData data = new SPPCallbackData();

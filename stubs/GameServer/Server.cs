@@ -21,6 +21,8 @@ public partial class StandInServer
     public string Url { get; private set; }
     /// <summary>The client patch version the game server announces.</summary>
     public int PatchVersion = 1;
+    /// <summary>Each request's path and query, and the Cookie header it carried, in order.</summary>
+    public readonly List<string> Requests = new List<string>();
 
     public static int Main(string[] args)
     {
@@ -110,6 +112,7 @@ public partial class StandInServer
         string type = "application/json";
         lock (m_lock)
         {
+            Requests.Add(request.Url.PathAndQuery + " " + cookie);
             if (call.Path.StartsWith("/pp/spp.php"))
                 reply = Spp(call).ToJson();
             else if (call.Path.StartsWith("/pp/"))

@@ -39,6 +39,11 @@ public class AccountTests
             game.Run("click Alpha_MsgBox", "type Password 1234", "click Login");
             Assert.Contains("== MainInterface", game.Show());
             Assert.Single(game.Server.Users);
+
+            game.Run("click Logout", "click Account", "type Account player@example.cn", "type Password 1234", "click Login");
+            Assert.Contains("== MainInterface", game.Show());
+            string login = game.Server.Requests.FindLast(r => r.StartsWith("/pp/spp.php?do=login"));
+            Assert.DoesNotContain("SESSION=", login);
         }
     }
 

@@ -125,7 +125,7 @@ public sealed class GameRun : IDisposable
     public StandInServer.User ToNickname(params string[] sets)
     {
         ToLogin(sets);
-        Run("click UDID", "click NextTime", "click UDID");
+        Run("click UDID", "click NextTime");
         StandInServer.User newest = null;
         foreach (StandInServer.User user in Server.Users.Values)
             if (newest == null || string.CompareOrdinal(user.Uid, newest.Uid) > 0)

@@ -19,7 +19,7 @@ public class LoginTests
             game.ToLogin(entry);
             game.Run("click UDID");
             Assert.Contains("本游戏正在测试", game.Show());
-            game.Run("click NextTime", "click UDID");
+            game.Run("click NextTime");
             Assert.Contains("== SetNickUI", game.Show());
             game.Run("click Start");
             Assert.Contains("== MainInterface", game.Show());
@@ -40,7 +40,7 @@ public class LoginTests
         using (GameRun game = new GameRun())
         {
             game.ToLogin();
-            game.Run("click UDID", "click NextTime", "click UDID", "click Start");
+            game.Run("click UDID", "click NextTime", "click Start");
             foreach (StandInServer.Account account in game.Server.SppAccounts.Values)
                 account.Banned = true;
             game.Run("click Logout", "click UDID");
@@ -57,7 +57,7 @@ public class LoginTests
         using (GameRun game = new GameRun())
         {
             game.ToLogin();
-            game.Run("click UDID", "click NextTime", "click UDID", "click Woman");
+            game.Run("click UDID", "click NextTime", "click Woman");
             string screen = game.Show();
             string name = screen.Substring(screen.IndexOf("Name [input]: ") + "Name [input]: ".Length).Split('\n')[0];
             Assert.Contains(name.Substring(1), "雪婷月琳霞燕");
@@ -84,7 +84,7 @@ public class LoginTests
         using (GameRun game = new GameRun())
         {
             game.ToLogin();
-            game.Run("click UDID", "click NextTime", "click UDID", "click Start");
+            game.Run("click UDID", "click NextTime", "click Start");
             Assert.Contains("\"PatchVersion\":1", Prefs(game));
 
             game.Server.PatchVersion = 2;
@@ -100,7 +100,7 @@ public class LoginTests
         using (GameRun game = new GameRun())
         {
             game.ToLogin();
-            game.Run("click UDID", "click NextTime", "click UDID", "click Start");
+            game.Run("click UDID", "click NextTime", "click Start");
             Assert.Contains("\"SPP\"", Prefs(game));
             game.Run("click Logout");
             Assert.Contains("== LoginRegisterUI", game.Show());

@@ -10,7 +10,7 @@ public class RequestTests
         {
             game.Server.Users["other"] = new StandInServer.User { Key = "other", Uid = "1", NickName = "张三" };
             game.ToLogin();
-            game.Run("click UDID", "click NextTime", "click UDID");
+            game.Run("click UDID", "click NextTime");
             string screen = game.Show();
             Assert.Contains("== SetNickUI", screen);
             Assert.Contains("恭喜您，获得成就:初入江湖", screen);
