@@ -97,7 +97,7 @@ public class AudioSystem : MonoBehaviour
             }
 			else
 			{
-				AudioSystem.PlayBGM(Instance.m_pobjBGM.clip);
+				AudioSystem.PlayBGM(Instance.m_pobjBGM != null ? Instance.m_pobjBGM.clip : null);
 			}
 		}
 	}

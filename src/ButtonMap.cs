@@ -90,12 +90,11 @@ public class ButtonMap : MonoBehaviour
     }
 
     /// <summary>
-    /// The effect is started before SetUnLock; if this button is already selected, SetUnLock's
-    /// OnSelected removes it right away.
+    /// The effect is started before SetUnLock, and only on a button that is not selected.
     /// </summary>
     public void UnLock(MapUI pMap, bool beCreateEffect)
     {
-        if (beCreateEffect)
+        if (beCreateEffect && !m_bSelected)
         {
             CreateEffect();
             HaveEffect = true;
@@ -123,6 +122,7 @@ public class ButtonMap : MonoBehaviour
         if (selected)
         {
             DestroyEffect();
+            m_pobjButton.defaultColor = m_colorSelected;
            m_pobjBackground.spriteName = "select_map_bk";
         }
         else

@@ -50,8 +50,8 @@ public class ChapterInstance : MonoBehaviour
     private bool showRightBtn()
     {
         // 880 is taken as the visible width; the right arrow hides when the scrolled offset is
-        // within 5 units of the row's end.
-        if (Mathf.Abs((uiGridCellWidth * mapDataCount) - ox - 880) <= 5.0f)
+        // within 5 units of the row's end, or the row is narrower than the view.
+        if ((uiGridCellWidth * mapDataCount) - ox - 880 <= 5.0f)
         {
             return false;
         }
@@ -361,10 +361,10 @@ public class ChapterInstance : MonoBehaviour
                             );
                     });
             }
+            // Advances the count of active stages by one per newly opened stage, so each Refresh
+            // expects at most one.
+            ++m_n32LastChapter;
         }
-        // Advances the count of active stages by one per call, so each Refresh expects at most one
-        // newly opened stage.
-        ++m_n32LastChapter;
     }
 
     private void AttachChapter(MapDataBase.StageData stageData, int nameId, int index)

@@ -270,13 +270,20 @@ public class GuideSystem : Singleton<GuideSystem>
 			if (opDialog != null)
 			{
 				// The dialog is created asynchronously, so m_objDialog stays null until the
-				// callback runs. A Stop before then destroys nothing.
+				// callback runs. A dialog that arrives after Stop is destroyed at once.
 				UISystem.Instance.CreateDialogGuideBox(opDialog, delegate(GameObject layer)
 				{
 					m_objDialog = layer;
 
 					if (m_objDialog == null)
 						return;
+
+					if (!m_bActive)
+					{
+						UISystem.Instance.DestroyGuideDialog(m_objDialog);
+						m_objDialog = null;
+						return;
+					}
 
 					m_objDialog.GetComponent<StepDialog>().Init(this);
 					m_objDialog.GetComponent<StepDialog>().SetCallback(MessageBoxCallback);
@@ -414,15 +421,14 @@ public class GuideSystem : Singleton<GuideSystem>
 		}
 
 		/// <summary>
-		/// m_queUIControllList becomes null, so this guide must not run steps again until it is
-		/// rebuilt by InitGuideData.
+		/// Empties m_queUIControllList, so a later activation starts without stale targets.
 		/// </summary>
 		public void OnStepError()
 		{
 			m_bActive = false;
 			m_bPrepared = false;
 			m_n32CurrStep = 0;
-			m_queUIControllList = null;
+			m_queUIControllList.Clear();
 			GuideSystem.Instance.OnGuideError();
 		}
 

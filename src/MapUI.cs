@@ -104,9 +104,9 @@ public class MapUI : MonoBehaviour
         }
         
         // Example: 12 chapters in MapArray with a "map" value of 5 gives 5 buttons. If the key is
-        // missing, both values fall back to 8, so 8 buttons.
+        // missing, both values fall back to 8, so 8 buttons; without the table the cap is 8.
         mapDataCount = Singleton<MapDataBase>.Instance.MapArray.Length;
-        int mapInFuncCtlNumber = 0;
+        int mapInFuncCtlNumber = defaultMapDataCount;
         
         if(FunctionCtlSystem.m_objLanguageTable != null)
         {
@@ -629,49 +629,45 @@ public class MapUI : MonoBehaviour
 
             if (bMapClear)
             {
-                // On the UC platform the share prompt is skipped, and returning here also skips
-                // the dialogue and level check below.
-                if(GameClient.Instance.hasPlatform(GameClient.MasterPlatform.UC))
+                // On the UC platform the share prompt is skipped; the dialogue and level check
+                // below still run.
+                if(!GameClient.Instance.hasPlatform(GameClient.MasterPlatform.UC))
                 {
-                    return;
-                }
-
-                UISystem.Instance.CreateMessageBox("CommonWindows/SoftBlogMsgBox", UISystem.Layer.Layer_MessageBox_High, (GameObject layer) =>
-                {
-                    SoftBlogMsgBox messageBox = layer.GetComponent<SoftBlogMsgBox>();
-                    messageBox.Init("Push_weibo3", new string[] { mapData.Name, UserData.Instance.Info.InviteCode }, true);
-                    messageBox.SetCallback((int ret) =>
+                    UISystem.Instance.CreateMessageBox("CommonWindows/SoftBlogMsgBox", UISystem.Layer.Layer_MessageBox_High, (GameObject layer) =>
                     {
-                        // Only callback value 4 claims the clear award. The callback is then
-                        // removed so it cannot fire twice.
-                        if (ret != 4) return;
-
-                        WWWForm form = new WWWForm();
-                        form.AddField("MapStageId", mapData.ID);
-                        HttpClient.Instance.Request("mapstage.php?do=AwardClear", form, (Response ret2) =>
+                        SoftBlogMsgBox messageBox = layer.GetComponent<SoftBlogMsgBox>();
+                        messageBox.Init("Push_weibo3", new string[] { mapData.Name, UserData.Instance.Info.InviteCode }, true);
+                        messageBox.SetCallback((int ret) =>
                         {
-                            if (!ret2.Success)
-                                return;
+                            // Only callback value 4 claims the clear award. The callback is then
+                            // removed so it cannot fire twice.
+                            if (ret != 4) return;
 
-                            UserData.Instance.RequestUserInfo();
+                            WWWForm form = new WWWForm();
+                            form.AddField("MapStageId", mapData.ID);
+                            HttpClient.Instance.Request("mapstage.php?do=AwardClear", form, (Response ret2) =>
+                            {
+                                if (!ret2.Success)
+                                    return;
+
+                                UserData.Instance.RequestUserInfo();
+                            });
+
+                            messageBox.SetCallback(null);
                         });
-
-                        messageBox.SetCallback(null);
                     });
-                });
+                }
             }
             else if (eliteCard != null)
             {
-                if(GameClient.Instance.hasPlatform(GameClient.MasterPlatform.UC))
+                if(!GameClient.Instance.hasPlatform(GameClient.MasterPlatform.UC))
                 {
-                    return;
+                    UISystem.Instance.CreateMessageBox("CommonWindows/SoftBlogMsgBox", UISystem.Layer.Layer_MessageBox_High, (GameObject layer) =>
+                    {
+                        SoftBlogMsgBox messageBox = layer.GetComponent<SoftBlogMsgBox>();
+                        messageBox.Init("Push_weibo2", new string[] { eliteCard.StarLv, eliteCard.CardName, UserData.Instance.Info.InviteCode });
+                    });
                 }
-
-                UISystem.Instance.CreateMessageBox("CommonWindows/SoftBlogMsgBox", UISystem.Layer.Layer_MessageBox_High, (GameObject layer) =>
-                {
-                    SoftBlogMsgBox messageBox = layer.GetComponent<SoftBlogMsgBox>();
-                    messageBox.Init("Push_weibo2", new string[] { eliteCard.StarLv, eliteCard.CardName, UserData.Instance.Info.InviteCode });
-                });
             }
 
             DialogueShow.Show((int ret2) =>

@@ -33,9 +33,8 @@ public class SetNickInterface : MonoBehaviour
 			}
 
 			string filename = "last_name_" + Singleton<LanguageSystem>.Instance.CurrentLanguage;
-			// The three name tables load one after another. OnLoadOK fires after the surname
-			// table, so the screen can be used before the given-name tables exist, and
-			// OnClickRandom would then hit null tables.
+			// The three name tables load one after another. OnLoadOK and the first random name
+			// wait for the last of them, so OnClickRandom never meets a table that is not there.
 			ResourceSystem.Load("Language/" + filename, delegate(Object asset) {
 					// A missing table stops the chain, and every table after it stays null.
 					if (asset == null) return;
@@ -56,15 +55,14 @@ public class SetNickInterface : MonoBehaviour
 									objTextAsset = asset2 as TextAsset;
 									m_objWomanNameTable = JsonMapper.ToObject(objTextAsset.text);
 									Resources.UnloadAsset(objTextAsset);
+
+									UISystem.Instance.OnLoadOK(gameObject);
+									// Selecting male runs OnClickRandom for "chs".
+									OnClickMan();
 							});
 					});
-					
-					UISystem.Instance.OnLoadOK(gameObject);
 			});
 
-			// Selecting male here runs OnClickRandom for "chs" before any table has loaded.
-			OnClickMan();
-			
 			WWWForm form = new WWWForm();
 			// Step 1 of the creation funnel: the nickname screen was reached.
 			form.AddField("LostPoint", "1"); // 统计已经创建角色

@@ -101,10 +101,11 @@ public class UICardGroupElement : MonoBehaviour
             m_CardQualityManager.setCardQuality(card.Star, CardQualityManager.IconSize.Small);
             m_usRace.spriteName = CardDataBase.GetCardRace(card.Race, false);
             
-            // The texture arrives through a callback; if the slot is reassigned before it fires,
-            // the later load can overwrite the newer image.
+            // The texture arrives through a callback; if the slot was reassigned before it fires,
+            // the late image is dropped.
             ResourceSystem.Load(Common.GetCardImgPath(card.CardId), delegate(UnityEngine.Object asset) {  
-				m_uitexCardTex.mainTexture = asset as Texture;
+				if (m_n32ID == id)
+					m_uitexCardTex.mainTexture = asset as Texture;
         	});
         }
         else

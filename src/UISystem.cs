@@ -424,14 +424,18 @@ public class UISystem
     /// <summary>
     /// Layer identity is the last path segment. Requesting a name that is already on the stack
     /// returns the existing layer without moving it to the top. If the prefab is missing, the
-    /// callback is never invoked.
+    /// callback is never invoked. A request by path (no callback) ends its loading count with
+    /// OnLoadOK when no new layer is made.
     /// </summary>
     public void CreateLayer(string path, OnLayerCreate cb)
     {
         if (m_bInChanging)
         {
             DebugLog.LogWarning("Don't CreatLayer when changing scene hasn't finished");
-            cb(null);
+            if (cb != null)
+            {
+                cb(null);
+            }
             return;
         }
 
@@ -443,7 +447,14 @@ public class UISystem
         if (m_dictLayers.TryGetValue(layerName, out layer))
         {
             DebugLog.LogWarning("Layer " + layerName + " has already in the stack and try to create again");
-            cb(layer);
+            if (cb != null)
+            {
+                cb(layer);
+            }
+            else
+            {
+                OnLoadOK(layer);
+            }
             return;
         }
 
@@ -452,6 +463,10 @@ public class UISystem
             if (prefab == null)
             {
                 DebugLog.LogWarning("GUI prefab GUI/" + path + " could not found!");
+                if (cb == null)
+                {
+                    OnLoadOK(null);
+                }
                 return;
             }
 
@@ -625,7 +640,7 @@ public class UISystem
         // The layer below is refreshed and returned.
         if (m_listLayers.Count > 1 && source.transform.IsChildOf(m_listLayers[m_listLayers.Count - 1].transform))
         {
-            DestroyLayer(source);
+            DestroyLayer(m_listLayers[m_listLayers.Count - 1]);
             RefreshLayer(m_listLayers[m_listLayers.Count - 1]);
             return m_listLayers[m_listLayers.Count - 1];
         }
@@ -710,6 +725,10 @@ public class UISystem
     {
         _createMessageBox(path, layerIndex, delegate(GameObject layer)
         {
+      if (layer == null)
+      {
+        return;
+      }
       // If another box is already queued, this one is loaded with OnLoad(false) and parked at
       // Layer_Hide. Otherwise it shows at its own layer z.
       MessageBox message_box = layer.GetComponent<MessageBox>();

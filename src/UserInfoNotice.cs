@@ -236,7 +236,7 @@ public class UserInfoNotice : MonoBehaviour
         }
         else
         {
-            if (m_objThieveNotice != null)
+            if (m_objThieveNotice != null || m_activityStatusList[(int)ActivityType.Thieve] == 1)
             {
                 GameClient.Instance.NextTick(DestroyThievesNotice);
             }
@@ -254,8 +254,8 @@ public class UserInfoNotice : MonoBehaviour
             return;
         }
 
-        // The Destroy methods never clear this flag. A stopped event still reappears the next time
-        // the panel is toggled.
+        // The Destroy methods clear this flag, so a stopped event is not rebuilt when the panel is
+        // toggled.
         m_activityStatusList[(int)ActivityType.Thieve] = 1;
         if (!beActiveActivity)
         {
@@ -287,6 +287,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyThievesNotice()
     {
+        m_activityStatusList[(int)ActivityType.Thieve] = 0;
         if (m_objThieveNotice != null)
         {
             Destroy(m_objThieveNotice);
@@ -332,6 +333,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyBossLabel()
     {
+        m_activityStatusList[(int)ActivityType.Boss] = 0;
         if (m_objBossNotice != null)
         {
             Destroy(m_objBossNotice);
@@ -377,6 +379,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyChopshopNotice()
     {
+        m_activityStatusList[(int)ActivityType.Chopshop] = 0;
         if (m_objChopshopNotice != null)
         {
             Destroy(m_objChopshopNotice);
@@ -423,6 +426,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyMisteryNotice()
     {
+        m_activityStatusList[(int)ActivityType.Mistery] = 0;
         if (m_objMisteryNotice != null)
         {
             Destroy(m_objMisteryNotice);
@@ -468,6 +472,7 @@ public class UserInfoNotice : MonoBehaviour
 
     void DestroyRenLoadNotice()
     {
+        m_activityStatusList[(int)ActivityType.Renload] = 0;
         if (m_objRenLoad != null)
         {
             Destroy(m_objRenLoad);
@@ -781,7 +786,7 @@ public class UserInfoNotice : MonoBehaviour
         }
         else
         {
-            if (m_objBossNotice != null)
+            if (m_objBossNotice != null || m_activityStatusList[(int)ActivityType.Boss] == 1)
             {
                 GameClient.Instance.NextTick(DestroyBossLabel);
             }
@@ -831,9 +836,8 @@ public class UserInfoNotice : MonoBehaviour
 
         if (FunctionCtlSystem.m_objLanguageTable != null)
         {
-            // Indexing "arcane tower" has no Contains guard, unlike "boss" and "chopshop", so a
-            // table without that key fails here.
-            if(((int.Parse(FunctionCtlSystem.m_objLanguageTable["arcane tower"].ToString()) == 0) ? 0 : 1) != 0)
+            // A table without the "arcane tower" key leaves the mystic maze entry as it is.
+            if(FunctionCtlSystem.m_objLanguageTable.Contains("arcane tower") && ((int.Parse(FunctionCtlSystem.m_objLanguageTable["arcane tower"].ToString()) == 0) ? 0 : 1) != 0)
             {
                 if(info.m_pobjData.Contains("openMysticalMaze"))
                 {

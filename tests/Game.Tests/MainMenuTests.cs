@@ -71,6 +71,9 @@ public class HeaderTests
             Assert.Contains("* boss_button", game.Show());
             game.Run("click Events");
             Assert.DoesNotContain("boss_button", game.Show());
+            game.Server.BossEvent = false;
+            game.Run("click Store", "click Return", "click Events");
+            Assert.DoesNotContain("boss_button", game.Show());
 
             user.NewEmail = 0;
             game.Run("click Store", "click Return");

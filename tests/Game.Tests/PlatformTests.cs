@@ -30,6 +30,12 @@ public class PlatformTests
             SdkLogin(game, "uc-token-1");
             Assert.Contains("== MainInterface", game.Show());
             Assert.Single(game.Server.Users);
+
+            game.WinChapterOne();
+            game.Run("click Alpha_MsgBox");
+            screen = game.Show();
+            Assert.DoesNotContain("我通关了", screen);
+            Assert.Contains("* White_Dialog", screen);
         }
     }
 }
