@@ -236,7 +236,7 @@ public class UserInfoNotice : MonoBehaviour
         }
         else
         {
-            if (m_objThieveNotice != null || m_activityStatusList[(int)ActivityType.Thieve] == 1)
+            if (m_activityStatusList[(int)ActivityType.Thieve] == 1)
             {
                 GameClient.Instance.NextTick(DestroyThievesNotice);
             }
@@ -786,7 +786,7 @@ public class UserInfoNotice : MonoBehaviour
         }
         else
         {
-            if (m_objBossNotice != null || m_activityStatusList[(int)ActivityType.Boss] == 1)
+            if (m_activityStatusList[(int)ActivityType.Boss] == 1)
             {
                 GameClient.Instance.NextTick(DestroyBossLabel);
             }
