@@ -711,7 +711,7 @@ public class AccountLogin_Register : MonoBehaviour
 							DebugLog.Log("Wait for 3 seconds to relogin");
 							// A success code without data falls back to logging in with the
 							// entered name and password after 3 seconds.
-							Invoke("ReLoginPassPord", 3);
+							Invoke("ReLoginPassPort", 3);
 						}
 					}
 					else
@@ -758,7 +758,7 @@ public class AccountLogin_Register : MonoBehaviour
 					{
 						//3、没有返回数据，重新登陆
 						DebugLog.Log("Wait for 3 seconds to relogin");
-						Invoke("ReLoginPassPord", 3);
+						Invoke("ReLoginPassPort", 3);
 					}
 				}
 				else
@@ -783,7 +783,7 @@ public class AccountLogin_Register : MonoBehaviour
 	/// <summary>
 	/// Retries every 3 seconds with no limit while the service answers "0" without returnObjs.
 	/// </summary>
-	private void ReLoginPassPord()
+	private void ReLoginPassPort()
 	{
 		string username = m_objAccount.text;
 		string password = m_objPassword1.text;
@@ -809,7 +809,7 @@ public class AccountLogin_Register : MonoBehaviour
 				else
 				{
 					//3、通信出错
-					Invoke("ReLoginPassPord", 3);
+					Invoke("ReLoginPassPort", 3);
 				}
 			}
 			else

@@ -987,7 +987,7 @@ public class BattleGround : MonoBehaviour {
             } else if (m_eType == Type.Boss || m_eType == Type.Thief) {
                 result.SetCoins(int.Parse(m_pobjResult["Award"]["Coins"].ToString()));
                 result.SetExp(int.Parse(m_pobjResult["Award"]["Exp"].ToString()));
-                if (m_eType == Type.Boss) result.SetHornor(int.Parse(m_pobjResult["Award"]["Honor"].ToString()));
+                if (m_eType == Type.Boss) result.SetHonor(int.Parse(m_pobjResult["Award"]["Honor"].ToString()));
                 else result.SetHint("0");
             }
             else if (m_eType == Type.Journey) {

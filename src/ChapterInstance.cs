@@ -104,7 +104,7 @@ public class ChapterInstance : MonoBehaviour
     /// Removes only keys 0..Count-1 from the original count, which matches dictionaries keyed by
     /// stage index from 0.
     /// </summary>
-    private void DestoryChapters(ref Dictionary<int, GameObject> dict)
+    private void DestroyChapters(ref Dictionary<int, GameObject> dict)
     {
         int all = dict.Count;
         GameObject bc;
@@ -133,7 +133,7 @@ public class ChapterInstance : MonoBehaviour
         }
         else
         {
-            DestoryChapters(ref m_dictBtnChapter);
+            DestroyChapters(ref m_dictBtnChapter);
         }
 
         MapDataBase.MapData mapData =

@@ -468,7 +468,7 @@ public class GameClient : MonoBehaviour
 	{
 	}
 
-    public void UppdatePatchVersion()
+    public void UpdatePatchVersion()
     {
         m_bUpdating = false;
         m_n32LocalHttpVersion = m_n32HttpVersion;

@@ -279,7 +279,7 @@ public class Battle_Result_MsgBox : MessageBox
         m_labelCondition.text = Text(condition) + " " + Text(bReached ? "condition_reached" : "condition_missed");
     }
 
-    public void SetHornor(int honor)
+    public void SetHonor(int honor)
     {
         m_labelExtra.text = Text("honor") + honor;
     }

@@ -281,7 +281,7 @@ public class Recharge : MonoBehaviour
 		});
 	}
 
-	void InitLoaclPlayInfo(){
+	void InitLocalPlayInfo(){
 		// channel_count sets the array size, but only index 0 is filled, so a count above 1 leaves
 		// null entries that GetPayChannelInfo would dereference.
 		m_tempChannelInfo = new PayChanelInfo[channel_count];
@@ -363,7 +363,7 @@ public class Recharge : MonoBehaviour
 	}
 	
 	void OnGetPayChannel(int returnCode) {
-		InitLoaclPlayInfo ();
+		InitLocalPlayInfo ();
 		
 		if(returnCode == 0)
 		{

@@ -293,7 +293,7 @@ public class UpdateScene : MonoBehaviour
 {
     void Start()
     {
-        GameClient.Instance.UppdatePatchVersion();
+        GameClient.Instance.UpdatePatchVersion();
         GameClient.Instance.LoadScene("main");
     }
 }

@@ -431,7 +431,7 @@ public class UISystem
     {
         if (m_bInChanging)
         {
-            DebugLog.LogWarning("Don't CreatLayer when changing scene hasn't finished");
+            DebugLog.LogWarning("Don't CreateLayer when changing scene hasn't finished");
             if (cb != null)
             {
                 cb(null);
@@ -1083,7 +1083,7 @@ public class UISystem
         }
     }
 
-    private void M_pobjLoadingUItweenAlpha()
+    private void FadeOutLoadingUI()
     {
         if (m_pobjLoadingUI != null)
         {
@@ -1100,7 +1100,7 @@ public class UISystem
     {
         yield return new WaitForSeconds(waitTime);
         
-        M_pobjLoadingUItweenAlpha();
+        FadeOutLoadingUI();
 
         yield return new WaitForSeconds(0.5f);
 
