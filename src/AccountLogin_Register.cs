@@ -417,17 +417,17 @@ public class AccountLogin_Register : MonoBehaviour
 	{
 		UISystem.Instance.CreateLayer("LoginRegister/AccountLogin/AccountLogin_ServerList", delegate(GameObject layer){
 		
-			AccountLogin_ServerList TempScript = layer.GetComponent<AccountLogin_ServerList>();
+			AccountLogin_ServerList serverList = layer.GetComponent<AccountLogin_ServerList>();
 			
-			TempScript.SetSelect(m_strDefaultServer);
+			serverList.SetSelect(m_strDefaultServer);
 			
 			if(GameClient.Instance.isSpp)
 			{
-				TempScript.SPPInit();
+				serverList.SPPInit();
 			}
 			else
 			{
-				TempScript.Init(m_GameServers);
+				serverList.Init(m_GameServers);
 			}
 		});
 	}

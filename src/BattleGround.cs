@@ -800,8 +800,8 @@ public class BattleGround : MonoBehaviour {
         // the gate is treated as passed. If it is, a Get value of "1" or "2" counts as done and
         // any other value does not.
         HttpClient.Instance.Request("shop.php?do=GetWelfare", null, delegate(Response res) {
-            string strLab2text = res.Data["PayWelfare"][0]["Content"].ToString();
-            if (strLab2text.Contains("首次充值即可获得")) {
+            string content = res.Data["PayWelfare"][0]["Content"].ToString();
+            if (content.Contains("首次充值即可获得")) {
                 if (res.Data["PayWelfare"][0]["Get"].ToString() != "2" && res.Data["PayWelfare"][0]["Get"].ToString() != "1") {
                     m_IsFirstRecharge = false;
                 } else {
@@ -938,33 +938,33 @@ public class BattleGround : MonoBehaviour {
 
                 UserStage stage = UserData.Instance.Stages.GetStage(m_strCurrentStageID);
 
-                // nd is the next star level to earn. With no record it is 1. With 2 stars it is 3,
+                // nextStar is the next star level to earn. With no record it is 1. With 2 stars it is 3,
                 // and level index 2 is used.
-                int nd = 0;
+                int nextStar = 0;
 
                 if (stage == null)
                 {
-                    nd = 1;
+                    nextStar = 1;
                 }
                 else
                 {
-                   nd = stage.Star + 1;
+                   nextStar = stage.Star + 1;
                 }
 
                 // Counter stages, and stages whose stars already cover every level, show no
                 // condition or hint.
-                if(stage != null && stage.hasCounter || nd > stageData.LevelCount)
+                if(stage != null && stage.hasCounter || nextStar > stageData.LevelCount)
                 {
                     result.SetHint("0");
                 }
                 else if(IsAttackerWin)
                 {
                     // StarUp equal to 1 marks the achievement as reached in this battle.
-                    result.SetCondition(stageData.GetLevel(nd - 1).AchievementText, int.Parse(m_pobjResult["StarUp"].ToString()) == 1);
+                    result.SetCondition(stageData.GetLevel(nextStar - 1).AchievementText, int.Parse(m_pobjResult["StarUp"].ToString()) == 1);
                 }
                 else
                 {
-                    result.SetHint(stageData.GetLevel(nd - 1).Hint);
+                    result.SetHint(stageData.GetLevel(nextStar - 1).Hint);
                 }
 
             } else if (m_eType == Type.Maze) {

@@ -122,20 +122,20 @@ public class SensitiveTable
             return string.Empty;
         }
 
-        List<string> outvv = null;
+        List<string> words = null;
 
         for (int i = 0; i < str.Length; ++i)
         {
-            outvv = null;
+            words = null;
 
-            if (!m_dictSensitives.TryGetValue(str[i], out outvv))
+            if (!m_dictSensitives.TryGetValue(str[i], out words))
             {
                 continue; 
             }
 
             string r = str.Substring(i);
 
-            foreach (string f in outvv)
+            foreach (string f in words)
             {
                 if (r.StartsWith(f))
                 {
@@ -155,16 +155,16 @@ public class SensitiveTable
 
         for (int i = 0; i < str.Length; ++i)
         {
-            List<string> outvv = null;
+            List<string> words = null;
 
-            if (!m_dictSensitives.TryGetValue(str[i], out outvv))
+            if (!m_dictSensitives.TryGetValue(str[i], out words))
             {
                 continue;
             }
 
             string r = str.Substring(i);
 
-            foreach (string f in outvv)
+            foreach (string f in words)
             {
                 if (r.StartsWith(f))
                 {

@@ -165,7 +165,7 @@ public class Recharge : MonoBehaviour
                     }
 
                 }
-                bool isExsitTwisting = false;
+                bool productFound = false;
                 string menuPayID = m_ExUIMenuGroups.GetMenuPayID(m_ExUIMenuGroups.SelectMenu);
                 //搜索支付配置文件
                 foreach (PayChanelInfo tmp in m_tempChannelInfo)
@@ -179,14 +179,14 @@ public class Recharge : MonoBehaviour
                             if (pinfo.productId == m_ExUIMenuGroups.GetSelectGoods().productId)
                             {
                                 DebugLog.Log("Game productId = " + pinfo.productId);
-                                isExsitTwisting = true;
+                                productFound = true;
                                 break;
                             }
                         }
                         break;
                     }
                 }
-                if (!isExsitTwisting)
+                if (!productFound)
                 {
                     UISystem.Instance.CreateMessageBox("CommonWindows/Alpha_MsgBox", delegate(GameObject layer)
                     {

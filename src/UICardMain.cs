@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class UICardMain : MonoBehaviour 
 {
-    private int m_32MaxEquipNum = 0;
+    private int m_n32MaxEquipNum = 0;
     public UICardGroupElement[] m_UICardGroupElements;
     private Dictionary<string, int> m_dicEquipRunes = new Dictionary<string, int>();
     private Effect m_pobjChapterEffect = null;
@@ -56,7 +56,7 @@ public class UICardMain : MonoBehaviour
 
     public void setMaxEquipNum(int num, int nextLevel)
     {
-        m_32MaxEquipNum = num;
+        m_n32MaxEquipNum = num;
         // Clamped to the slot count, so num above the array length unlocks every slot and shows no
         // next-level label.
         int end = num > m_UICardGroupElements.Length ? m_UICardGroupElements.Length : num;

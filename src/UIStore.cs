@@ -115,7 +115,7 @@ public class UIStore : MonoBehaviour
     public GameObject m_GoodsElement;
     public UIGrid m_UIGrid;
 
-    private GameObject m_pobjGe = null;
+    private GameObject m_pobjGesture = null;
 
     private string m_strSelectID;
 
@@ -316,14 +316,14 @@ public class UIStore : MonoBehaviour
         {
             ResourceSystem.Load("GUI/Store/Gesture", delegate(UnityEngine.Object prefab)
             {
-                m_pobjGe = Instantiate(prefab) as GameObject;
-                m_pobjGe.transform.parent = transform.gameObject.transform;
-                m_pobjGe.transform.localScale = Vector3.one;
-                m_pobjGe.transform.localPosition = new Vector3(0, 0, -100);
-                m_pobjGe.GetComponent<GestureEffect>().StartShow(delegate()
+                m_pobjGesture = Instantiate(prefab) as GameObject;
+                m_pobjGesture.transform.parent = transform.gameObject.transform;
+                m_pobjGesture.transform.localScale = Vector3.one;
+                m_pobjGesture.transform.localPosition = new Vector3(0, 0, -100);
+                m_pobjGesture.GetComponent<GestureEffect>().StartShow(delegate()
                 {
-                    Destroy(m_pobjGe);
-                    m_pobjGe = null;
+                    Destroy(m_pobjGesture);
+                    m_pobjGesture = null;
                     // The purchase is sent only after the gesture animation finishes;
                     // m_strSelectID is read at that point, not when the button was pressed.
                     NetSBuy(m_dictGoods[m_strSelectID].GoodsId, 0, m_dictGoods[m_strSelectID].Cash, 0);
@@ -342,14 +342,14 @@ public class UIStore : MonoBehaviour
         {
             ResourceSystem.Load("GUI/Store/Gesture", delegate(UnityEngine.Object prefab)
             {
-                m_pobjGe = Instantiate(prefab) as GameObject;
-                m_pobjGe.transform.parent = transform.gameObject.transform;
-                m_pobjGe.transform.localScale = Vector3.one;
-                m_pobjGe.transform.localPosition = new Vector3(0, 0, -100);
-                m_pobjGe.GetComponent<GestureEffect>().StartShow(delegate()
+                m_pobjGesture = Instantiate(prefab) as GameObject;
+                m_pobjGesture.transform.parent = transform.gameObject.transform;
+                m_pobjGesture.transform.localScale = Vector3.one;
+                m_pobjGesture.transform.localPosition = new Vector3(0, 0, -100);
+                m_pobjGesture.GetComponent<GestureEffect>().StartShow(delegate()
                 {
-                    Destroy(m_pobjGe);
-                    m_pobjGe = null;
+                    Destroy(m_pobjGesture);
+                    m_pobjGesture = null;
                     NetSBuy(m_dictGoods[m_strSelectID].GoodsId, 0, 0, m_dictGoods[m_strSelectID].Ticket);
                 });
             });

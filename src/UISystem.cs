@@ -1024,9 +1024,9 @@ public class UISystem
             }
             else
             {
-                LoadingUI loadingUiCompon = m_pobjLoadingUI.GetComponent<LoadingUI>();
+                LoadingUI loadingUI = m_pobjLoadingUI.GetComponent<LoadingUI>();
 
-                m_pobjUICamera.StartCoroutine(WaitExecution(loadingUiCompon.OnShortLoadOver(), path));
+                m_pobjUICamera.StartCoroutine(WaitExecution(loadingUI.OnShortLoadOver(), path));
             }
         });
     }

@@ -11,7 +11,7 @@ namespace Renbemex
 
 	{
 			
-		private static string m_spptUrl = string.Empty;
+		private static string m_sppUrl = string.Empty;
 		private static string m_UDID = string.Empty ;
 		private static string m_strClientType = "android";
 		private static string m_strReleaseChannel = "android";
@@ -47,7 +47,7 @@ namespace Renbemex
 		
 		public static void Init(string sppUrl, string udid, string clientType, string releaseChannel, string gameName, string locale, string origin)
 		{
-			m_spptUrl = sppUrl;
+			m_sppUrl = sppUrl;
 			m_UDID = udid;
 			m_strClientType = clientType;
 			m_strReleaseChannel = releaseChannel;
@@ -56,7 +56,7 @@ namespace Renbemex
 			m_strOrigin = origin;
 			m_hashHeaders["Content-Type"] = "application/x-www-form-urlencoded";
 			 
-			DebugLog.Log("SPP init: "+ m_spptUrl + ", " + m_UDID + ", " + m_strClientType + ", " + m_strReleaseChannel + ", " + m_strGameName + ", " + m_strLocale + ", " + m_strOrigin );
+			DebugLog.Log("SPP init: "+ m_sppUrl + ", " + m_UDID + ", " + m_strClientType + ", " + m_strReleaseChannel + ", " + m_strGameName + ", " + m_strLocale + ", " + m_strOrigin );
 			
 			if(GameClient.Instance.isSpp){
 			
@@ -212,16 +212,16 @@ namespace Renbemex
 		
 		private static IEnumerator _LoginByUdid(SPPCallback cb)
 		{			
-			JsonData m_JsPassPortCall = new JsonData ();
+			JsonData passPortCall = new JsonData ();
 				
-			m_JsPassPortCall ["gamename"] = (JsonData)m_strGameName;
-			m_JsPassPortCall ["ServerId"] = (JsonData)m_defaultServerId;
-			m_JsPassPortCall ["lang"] = (JsonData)m_strLocale;
-			m_JsPassPortCall ["mac"] = (JsonData)GameClient.Instance.m_deviceMac;
+			passPortCall ["gamename"] = (JsonData)m_strGameName;
+			passPortCall ["ServerId"] = (JsonData)m_defaultServerId;
+			passPortCall ["lang"] = (JsonData)m_strLocale;
+			passPortCall ["mac"] = (JsonData)GameClient.Instance.m_deviceMac;
 		
-			m_JsPassPortCall ["imei"] = (JsonData)m_UDID;	//就是m_UDID
-			m_JsPassPortCall ["myp"] = (JsonData)m_strOrigin;
-			m_JsPassPortCall ["myl"] = (JsonData)m_strLocale;
+			passPortCall ["imei"] = (JsonData)m_UDID;	//就是m_UDID
+			passPortCall ["myp"] = (JsonData)m_strOrigin;
+			passPortCall ["myl"] = (JsonData)m_strLocale;
 			
 			DebugLog.Log("SPP loginbyudid: " + m_strGameName + ", " + m_UDID + ", " + m_strLocale + ", " + m_strOrigin);
 			
@@ -301,16 +301,16 @@ namespace Renbemex
 		
 		private static IEnumerator _LoginByUserName(string username, string password, SPPCallback cb)
 		{			
-			JsonData m_JsPassPortCall = new JsonData();
-			m_JsPassPortCall["callPara"] = new JsonData();
-			m_JsPassPortCall["callPara"]["userPassword"] = (JsonData)password;
-			m_JsPassPortCall["callPara"]["userName"] = (JsonData)username;
-			m_JsPassPortCall["callPara"]["gameName"] = (JsonData)m_strGameName;
-			m_JsPassPortCall["callPara"]["udid" ] = (JsonData)m_UDID;
-			m_JsPassPortCall["callPara"]["clientType"] = (JsonData)m_strClientType;
-			m_JsPassPortCall["callPara"]["releaseChannel"] = (JsonData)m_strReleaseChannel;
-			m_JsPassPortCall["callPara"]["locale"] = (JsonData)m_strLocale;
-			m_JsPassPortCall["serviceName"] = (JsonData)"login"; 
+			JsonData passPortCall = new JsonData();
+			passPortCall["callPara"] = new JsonData();
+			passPortCall["callPara"]["userPassword"] = (JsonData)password;
+			passPortCall["callPara"]["userName"] = (JsonData)username;
+			passPortCall["callPara"]["gameName"] = (JsonData)m_strGameName;
+			passPortCall["callPara"]["udid" ] = (JsonData)m_UDID;
+			passPortCall["callPara"]["clientType"] = (JsonData)m_strClientType;
+			passPortCall["callPara"]["releaseChannel"] = (JsonData)m_strReleaseChannel;
+			passPortCall["callPara"]["locale"] = (JsonData)m_strLocale;
+			passPortCall["serviceName"] = (JsonData)"login"; 
 			
 			
 			
@@ -365,17 +365,17 @@ namespace Renbemex
 		
 		private static IEnumerator _RegistUserName(string username, string password, string serverID, SPPCallback cb)
 		{			
-			JsonData m_JsPassPortCall = new JsonData();
-			m_JsPassPortCall["callPara"] = new JsonData();
-			m_JsPassPortCall["callPara"]["userPassword"] = (JsonData)password;
-			m_JsPassPortCall["callPara"]["userName"] = (JsonData)username;
-			m_JsPassPortCall["callPara"]["gameName"] = (JsonData)m_strGameName;
-			m_JsPassPortCall["callPara"]["udid"] = (JsonData)m_UDID;
-			m_JsPassPortCall["callPara"]["clientType"] = (JsonData)m_strClientType;
-			m_JsPassPortCall["callPara"]["releaseChannel"] = (JsonData)m_strReleaseChannel;
-			m_JsPassPortCall["callPara"]["locale"] = (JsonData)m_strLocale;
-			m_JsPassPortCall["callPara"]["selGsId"] = (JsonData)serverID;
-			m_JsPassPortCall["serviceName"] = (JsonData)"activeGame"; 
+			JsonData passPortCall = new JsonData();
+			passPortCall["callPara"] = new JsonData();
+			passPortCall["callPara"]["userPassword"] = (JsonData)password;
+			passPortCall["callPara"]["userName"] = (JsonData)username;
+			passPortCall["callPara"]["gameName"] = (JsonData)m_strGameName;
+			passPortCall["callPara"]["udid"] = (JsonData)m_UDID;
+			passPortCall["callPara"]["clientType"] = (JsonData)m_strClientType;
+			passPortCall["callPara"]["releaseChannel"] = (JsonData)m_strReleaseChannel;
+			passPortCall["callPara"]["locale"] = (JsonData)m_strLocale;
+			passPortCall["callPara"]["selGsId"] = (JsonData)serverID;
+			passPortCall["serviceName"] = (JsonData)"activeGame"; 
 			
 			
 			WWWForm form = new WWWForm();
@@ -441,10 +441,10 @@ namespace Renbemex
 		
 		private static IEnumerator _ChangePwd(string oldPassword, string newPassword, SPPCallback cb)
 		{			
-			JsonData m_JsPassPortCall = new JsonData();
-			m_JsPassPortCall["callPara"] = new JsonData();
-			m_JsPassPortCall["callPara"]["userPassword"] = (JsonData)oldPassword;
-			m_JsPassPortCall["serviceName"] = (JsonData)"changePwd"; 
+			JsonData passPortCall = new JsonData();
+			passPortCall["callPara"] = new JsonData();
+			passPortCall["callPara"]["userPassword"] = (JsonData)oldPassword;
+			passPortCall["serviceName"] = (JsonData)"changePwd"; 
 			
 			
 			
