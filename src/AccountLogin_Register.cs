@@ -832,9 +832,7 @@ public class AccountLogin_Register : MonoBehaviour
 	private void savePassPort(LitJson.JsonData pp)
 	{
 		string code = m_objCode.text;
-                                    
-		LitJson.JsonData JSpp = pp;
-		                             
+
 		if (!string.IsNullOrEmpty(code))
 		{
 			string realKey = string.Empty;
@@ -848,12 +846,12 @@ public class AccountLogin_Register : MonoBehaviour
 				realKey = code;
 			}
 			
-			JSpp["invite_code"] = realKey;
+			pp["invite_code"] = realKey;
 			
 		}
 		
 		//保存账户相关的参数
-		UserPassportData.writePassPort(JSpp.ToJson());
+		UserPassportData.writePassPort(pp.ToJson());
 	}
 	
 	private void OnChangeCaptcha()

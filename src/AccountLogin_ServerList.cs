@@ -157,7 +157,7 @@ public class AccountLogin_ServerList : MonoBehaviour
 			
 			
 			
-			string userjsondata = (string)PlayerPrefs.GetString("Master_User",string.Empty);
+			string userjsondata = PlayerPrefs.GetString("Master_User",string.Empty);
 			
 			LitJson.JsonData divideJsonData = LitJson.JsonMapper.ToObject(userjsondata);
 			

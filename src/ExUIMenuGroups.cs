@@ -282,8 +282,7 @@ public class ExUIMenuGroups : MonoBehaviour {
 				// A selection of -1 or one beyond the list returns null, which callers treat as
 				// nothing chosen.
 				if(m_n32SelectGoods >= 0 && m_n32SelectGoods < m_DicGoods[menuPayID].Count){
-						GoodsData goods = m_DicGoods[menuPayID][m_n32SelectGoods];
-						return goods;
+						return m_DicGoods[menuPayID][m_n32SelectGoods];
 				}
 			}
 		}

@@ -564,9 +564,9 @@ public class MapUI : MonoBehaviour
         Queue<JsonData> jsonBonusList = new Queue<JsonData>();
         // Bonus lists are drained in a fixed order: regular, first-win, then extra. Coins are
         // summed silently, exp entries are skipped, and cards and other rewards go to the popup.
-        if (result.Contains((string)"Bonus")){ jsonBonusList.Enqueue(result["Bonus"]); }
-        if (result.Contains((string)"FirstBonusWin")){ jsonBonusList.Enqueue(result["FirstBonusWin"]); }
-        if (result.Contains((string)"addBonus")){ jsonBonusList.Enqueue(result["addBonus"]); }
+        if (result.Contains("Bonus")){ jsonBonusList.Enqueue(result["Bonus"]); }
+        if (result.Contains("FirstBonusWin")){ jsonBonusList.Enqueue(result["FirstBonusWin"]); }
+        if (result.Contains("addBonus")){ jsonBonusList.Enqueue(result["addBonus"]); }
 
         while(jsonBonusList.Count > 0)
         {

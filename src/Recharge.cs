@@ -101,7 +101,7 @@ public class Recharge : MonoBehaviour
                 int serverId = UCConfig.serverid;
                 string yuid = UserData.Instance.Info.UID;
                 string yname = UserData.Instance.Info.NickName;
-                string ylevel = UserData.Instance.Info.Level.ToString(); ;
+                string ylevel = UserData.Instance.Info.Level.ToString();
                 string ytradeno = m_ExUIMenuGroups.GetSelectGoods().productId;
 
                 string host = GameClient.Instance.m_strMasterLoginURL + "mpassport.php?do=DepositUC&platform=uc";
@@ -247,8 +247,8 @@ public class Recharge : MonoBehaviour
 					GoodsData goodItem = new GoodsData();
 					goodItem.payID = "1000";
 					goodItem.productDefaultPrice = goods[i]["Memory"].ToString();
-					goodItem.productPoint = goods[i]["Cash"].ToString(); ;
-					goodItem.productId = goods[i]["ProductId"].ToString(); ;
+					goodItem.productPoint = goods[i]["Cash"].ToString();
+					goodItem.productId = goods[i]["ProductId"].ToString();
 					goodItem.productDefaultCurrency = "CNY";
 					goodItem.productName = goods[i]["Description"].ToString();
                     m_ExUIMenuGroups.AddGoods(goodItem);
@@ -430,7 +430,7 @@ public class Recharge : MonoBehaviour
 			foreach(PayChannelProductInfo pcp in payChannelInfo.PayChannelProductInfo){
 					GoodsData goodItem = new GoodsData();
 					goodItem.payID = payID;
-					goodItem.productDefaultPrice = pcp.productDefaultPrice.ToString(); ;
+					goodItem.productDefaultPrice = pcp.productDefaultPrice.ToString();
 					goodItem.productPoint = pcp.productPoint.ToString();
 					goodItem.productId = pcp.productId;
 					goodItem.productDefaultCurrency = pcp.productDefaultCurrency;

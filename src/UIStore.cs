@@ -317,7 +317,7 @@ public class UIStore : MonoBehaviour
             ResourceSystem.Load("GUI/Store/Gesture", delegate(UnityEngine.Object prefab)
             {
                 m_pobjGesture = Instantiate(prefab) as GameObject;
-                m_pobjGesture.transform.parent = transform.gameObject.transform;
+                m_pobjGesture.transform.parent = transform;
                 m_pobjGesture.transform.localScale = Vector3.one;
                 m_pobjGesture.transform.localPosition = new Vector3(0, 0, -100);
                 m_pobjGesture.GetComponent<GestureEffect>().StartShow(delegate()
@@ -343,7 +343,7 @@ public class UIStore : MonoBehaviour
             ResourceSystem.Load("GUI/Store/Gesture", delegate(UnityEngine.Object prefab)
             {
                 m_pobjGesture = Instantiate(prefab) as GameObject;
-                m_pobjGesture.transform.parent = transform.gameObject.transform;
+                m_pobjGesture.transform.parent = transform;
                 m_pobjGesture.transform.localScale = Vector3.one;
                 m_pobjGesture.transform.localPosition = new Vector3(0, 0, -100);
                 m_pobjGesture.GetComponent<GestureEffect>().StartShow(delegate()

@@ -214,14 +214,14 @@ namespace Renbemex
 		{			
 			JsonData passPortCall = new JsonData ();
 				
-			passPortCall ["gamename"] = (JsonData)m_strGameName;
-			passPortCall ["ServerId"] = (JsonData)m_defaultServerId;
-			passPortCall ["lang"] = (JsonData)m_strLocale;
-			passPortCall ["mac"] = (JsonData)GameClient.Instance.m_deviceMac;
+			passPortCall ["gamename"] = m_strGameName;
+			passPortCall ["ServerId"] = m_defaultServerId;
+			passPortCall ["lang"] = m_strLocale;
+			passPortCall ["mac"] = GameClient.Instance.m_deviceMac;
 		
-			passPortCall ["imei"] = (JsonData)m_UDID;	//就是m_UDID
-			passPortCall ["myp"] = (JsonData)m_strOrigin;
-			passPortCall ["myl"] = (JsonData)m_strLocale;
+			passPortCall ["imei"] = m_UDID;	//就是m_UDID
+			passPortCall ["myp"] = m_strOrigin;
+			passPortCall ["myl"] = m_strLocale;
 			
 			DebugLog.Log("SPP loginbyudid: " + m_strGameName + ", " + m_UDID + ", " + m_strLocale + ", " + m_strOrigin);
 			
@@ -303,14 +303,14 @@ namespace Renbemex
 		{			
 			JsonData passPortCall = new JsonData();
 			passPortCall["callPara"] = new JsonData();
-			passPortCall["callPara"]["userPassword"] = (JsonData)password;
-			passPortCall["callPara"]["userName"] = (JsonData)username;
-			passPortCall["callPara"]["gameName"] = (JsonData)m_strGameName;
-			passPortCall["callPara"]["udid" ] = (JsonData)m_UDID;
-			passPortCall["callPara"]["clientType"] = (JsonData)m_strClientType;
-			passPortCall["callPara"]["releaseChannel"] = (JsonData)m_strReleaseChannel;
-			passPortCall["callPara"]["locale"] = (JsonData)m_strLocale;
-			passPortCall["serviceName"] = (JsonData)"login"; 
+			passPortCall["callPara"]["userPassword"] = password;
+			passPortCall["callPara"]["userName"] = username;
+			passPortCall["callPara"]["gameName"] = m_strGameName;
+			passPortCall["callPara"]["udid" ] = m_UDID;
+			passPortCall["callPara"]["clientType"] = m_strClientType;
+			passPortCall["callPara"]["releaseChannel"] = m_strReleaseChannel;
+			passPortCall["callPara"]["locale"] = m_strLocale;
+			passPortCall["serviceName"] = "login"; 
 			
 			
 			
@@ -367,15 +367,15 @@ namespace Renbemex
 		{			
 			JsonData passPortCall = new JsonData();
 			passPortCall["callPara"] = new JsonData();
-			passPortCall["callPara"]["userPassword"] = (JsonData)password;
-			passPortCall["callPara"]["userName"] = (JsonData)username;
-			passPortCall["callPara"]["gameName"] = (JsonData)m_strGameName;
-			passPortCall["callPara"]["udid"] = (JsonData)m_UDID;
-			passPortCall["callPara"]["clientType"] = (JsonData)m_strClientType;
-			passPortCall["callPara"]["releaseChannel"] = (JsonData)m_strReleaseChannel;
-			passPortCall["callPara"]["locale"] = (JsonData)m_strLocale;
-			passPortCall["callPara"]["selGsId"] = (JsonData)serverID;
-			passPortCall["serviceName"] = (JsonData)"activeGame"; 
+			passPortCall["callPara"]["userPassword"] = password;
+			passPortCall["callPara"]["userName"] = username;
+			passPortCall["callPara"]["gameName"] = m_strGameName;
+			passPortCall["callPara"]["udid"] = m_UDID;
+			passPortCall["callPara"]["clientType"] = m_strClientType;
+			passPortCall["callPara"]["releaseChannel"] = m_strReleaseChannel;
+			passPortCall["callPara"]["locale"] = m_strLocale;
+			passPortCall["callPara"]["selGsId"] = serverID;
+			passPortCall["serviceName"] = "activeGame"; 
 			
 			
 			WWWForm form = new WWWForm();
@@ -443,8 +443,8 @@ namespace Renbemex
 		{			
 			JsonData passPortCall = new JsonData();
 			passPortCall["callPara"] = new JsonData();
-			passPortCall["callPara"]["userPassword"] = (JsonData)oldPassword;
-			passPortCall["serviceName"] = (JsonData)"changePwd"; 
+			passPortCall["callPara"]["userPassword"] = oldPassword;
+			passPortCall["serviceName"] = "changePwd"; 
 			
 			
 			
