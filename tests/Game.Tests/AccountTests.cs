@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J5 account login and registration, J6 server list, J7 account menu.</summary>
+/// <summary>Account login and registration, server list, account menu.</summary>
 public class AccountTests
 {
     [Fact]

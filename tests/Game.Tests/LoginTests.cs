@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>J2 device login, J3 nickname, J4 update step, J23 logout.</summary>
+/// <summary>Device login, nickname, update step, logout.</summary>
 public class LoginTests
 {
     private static string Prefs(GameRun game)

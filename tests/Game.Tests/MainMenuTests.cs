@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J10 main menu and header, J11 salary awards, J12 deck panel.</summary>
+/// <summary>Main menu and header, salary awards, deck panel.</summary>
 public class MainMenuTests
 {
     [Fact]
@@ -50,7 +50,7 @@ public class MainMenuTests
     }
 }
 
-/// <summary>J10 markers and the activity panel.</summary>
+/// <summary>The header's markers and the activity panel.</summary>
 public class HeaderTests
 {
     [Fact]

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J13 world map, J14 stage and battle, J15 stage records, J16 counters.</summary>
+/// <summary>World map, stage and battle, stage records, counters.</summary>
 public class MapTests
 {
     [Fact]

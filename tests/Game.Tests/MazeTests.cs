@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J17 maze, J20 tutorials (the maze guide).</summary>
+/// <summary>Maze, tutorials (the maze guide).</summary>
 public class MazeTests
 {
     /// <summary>Map 1 cleared and the first stage of map 2 won by playing: the maze stage is open.</summary>

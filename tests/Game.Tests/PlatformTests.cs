@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J8 platform ("master") login.</summary>
+/// <summary>Platform ("master") login.</summary>
 public class PlatformTests
 {
     private const string Master = "GameClient.m_eLoginEngry=Master";
@@ -40,7 +40,7 @@ public class PlatformTests
     }
 }
 
-/// <summary>J9 Facebook and VK login.</summary>
+/// <summary>Facebook and VK login.</summary>
 public class SocialLoginTests
 {
     [Fact]

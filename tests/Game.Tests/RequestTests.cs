@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J22 requests and errors.</summary>
+/// <summary>Requests and errors.</summary>
 public class RequestTests
 {
     [Fact]
@@ -28,7 +28,7 @@ public class RequestTests
     }
 }
 
-/// <summary>J22: a burst of network errors.</summary>
+/// <summary>A burst of network errors.</summary>
 public class NetworkErrorTests
 {
     [Fact]

@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>J21 screens and boxes.</summary>
+/// <summary>Screens and boxes.</summary>
 public class ScreenTests
 {
     private static int Count(string text, string part)

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J25 share: the map-clear award.</summary>
+/// <summary>Share: the map-clear award.</summary>
 public class ShareTests
 {
     [Fact]

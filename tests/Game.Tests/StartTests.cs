@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>J1 start and splash, J24 sound.</summary>
+/// <summary>Start and splash, sound.</summary>
 public class StartTests
 {
     [Fact]

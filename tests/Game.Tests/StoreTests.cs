@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>J18 card store.</summary>
+/// <summary>Card store.</summary>
 public class StoreTests
 {
     [Fact]
@@ -49,7 +49,7 @@ public class StoreTests
     }
 }
 
-/// <summary>J19 recharge and pay.</summary>
+/// <summary>Recharge and pay.</summary>
 public class PayTests
 {
     [Fact]
