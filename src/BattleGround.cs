@@ -115,8 +115,8 @@ public class BattleGround : MonoBehaviour {
 
         LoadScene();
 
-        UILabel labelAcce = m_pobjAccelerateButton.GetComponentInChildren<UILabel>();
-        labelAcce.text = m_iAcceleration + "x";
+        UILabel labelAcceleration = m_pobjAccelerateButton.GetComponentInChildren<UILabel>();
+        labelAcceleration.text = m_iAcceleration + "x";
         Time.timeScale = m_iAcceleration;
 
         IsFirstRecharge();
@@ -790,8 +790,8 @@ public class BattleGround : MonoBehaviour {
             m_iAcceleration = 1;
         }
 
-        UILabel labelAcce = m_pobjAccelerateButton.GetComponentInChildren<UILabel>();
-        labelAcce.text = m_iAcceleration + "x";
+        UILabel labelAcceleration = m_pobjAccelerateButton.GetComponentInChildren<UILabel>();
+        labelAcceleration.text = m_iAcceleration + "x";
         Time.timeScale = m_iAcceleration;
     }
 

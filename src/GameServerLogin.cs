@@ -25,7 +25,7 @@ public static class GameServerLogin
 
 	public static void LoginForPassport(HttpClient.OnResponse callback)
 	{
-		string m_Origin = GameClient.Instance.m_strOrigin;
+		string origin = GameClient.Instance.m_strOrigin;
 
 		string UDID			= GameClient.Instance.UDID;
 		string UserName		= UserPassportData.UserName;
@@ -41,7 +41,7 @@ public static class GameServerLogin
 		data.AddField("Udid", UDID);
 		data.AddField("time", Timestamp);
 		data.AddField("UserName",UserName);
-		data.AddField("Origin", m_Origin);
+		data.AddField("Origin", origin);
 		data.AddField("key", Key);
 		// The passport Uid is sent in the field named Password.
 		data.AddField("Password", Uid);
@@ -87,7 +87,7 @@ public static class GameServerLogin
 	public static void LoginForSPP(HttpClient.OnResponse callback)
 	{
 		DebugLog.Log("loginforspp gameserver login");
-		string m_Origin = GameClient.Instance.m_strOrigin;
+		string origin = GameClient.Instance.m_strOrigin;
 		// The initial empty value is always replaced below by the device MAC.
 		string UDID = string.Empty;
 
@@ -106,7 +106,7 @@ public static class GameServerLogin
 		data.AddField("PWSign", PWSign);
 		data.AddField("Udid", UDID);
 		data.AddField("Devicetoken", Devicetoken);
-		data.AddField("Origin", m_Origin);
+		data.AddField("Origin", origin);
 		HttpClient.Instance.Request ("login.php?do=SppLogin", data, (Response ret) =>{
 			DebugLog.Log("login.php?do=SppLogin" + (ret.Success ? "Success" : "Failed"));
 			if (callback != null)

@@ -27,12 +27,12 @@ public class PayCenter : MonoBehaviour {
     {
         var uid = UserData.Instance.Info.UID;
         var nickName = UserData.Instance.Info.UserName;
-        string llanguage = GameClient.Instance.m_strLanguage;
+        string language = GameClient.Instance.m_strLanguage;
         string host = GameClient.Instance.m_strHost;
         string url = GameClient.Instance.m_strPayCenterUrl;
         // The configured URL is a format string whose placeholders 0 to 3 take uid, nickname,
         // language and host in that order.
-        string webURL = string.Format(url, uid, nickName,llanguage,host);
+        string webURL = string.Format(url, uid, nickName,language,host);
         //网页支付使用 开启的方式
         Platform.Platform.GetInstance().OpenWebview(webURL);
     }
